@@ -1,0 +1,61 @@
+using UnityEngine;
+
+
+namespace JalneRen
+{
+    public class TabCoins : Tab
+    {
+        public TabCoins(string tabElementName, float tabX, float pageWidth, float pageHeight, Color tabColor) :
+            base(tabElementName, tabX, pageWidth, pageHeight, tabColor)
+        {
+
+        }
+
+        public override void CreateContent()
+        {
+            _infoSpacer = new FSpacer(FSpacerType.Vertical, false);
+            _infoSpacer.spacing = Defines.GUI_SPACING * 2;
+            _infoSpacer.y = Core.safeAreaBottom * 0.5f;
+
+            _labelText = new NMLabel(Assets.font, TextManager.GetInstance().GetText("COINS"), Defines.textFontSizeTiny);
+            _labelText.shouldDestroyOnRemoveFromStage = false;
+            _infoSpacer.AddChild(_labelText);
+            _labelValue = new NMLabel(Assets.font, "0", Defines.textFontSize);
+            _labelValue.shouldDestroyOnRemoveFromStage = false;
+            _infoSpacer.AddChild(_labelValue);
+            _infoSpacer.UpdatePositions();
+            AddChild(_infoSpacer);
+
+            _buttonUpgrade = new ButtonUpgrade(ButtonUpgradeModes.Coins, _tabColor);
+            AddChild(_buttonUpgrade);
+
+            base.CreateContent();
+        }
+
+        public override long GetPriceForUpgrade()
+        {
+            return Stats.instance.CalcCurrentCoinUpgradePrice();
+        }
+
+        public override void UpgradeBought()
+        {
+            Stats.instance.coinUpgradesBought++;
+        }
+
+        public override void UpdateContents()
+        {
+            _labelText.text = TextManager.GetInstance().GetText("COINS");
+            int multiplier = Mathf.RoundToInt((Core.initialCoinSpeed + (Stats.instance.coinUpgradesBought * Core.additionalCoinSpeedPerUpgrade)) * 100.0f);
+            _labelValue.text = string.Format("{0}%", multiplier);
+
+            _infoSpacer.UpdatePositions();
+            _labelText.x = -width * 0.5f + _labelText.width * 0.5f + Defines.GUI_SPACING * 4;
+            _labelValue.x = -width * 0.5f + _labelValue.width * 0.5f + Defines.GUI_SPACING * 4;
+
+            _buttonUpgrade.UpdateLabels();
+            _buttonUpgrade.x = width * 0.5f - _buttonUpgrade.width * 0.5f - Defines.GUI_SPACING * 4;
+
+            _buttonShineAnimation.isVisible = _buttonUpgrade.canAffordUpgrade && _enabled;
+        }
+    }
+}
