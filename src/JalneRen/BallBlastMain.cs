@@ -1,9 +1,6 @@
 namespace JalneRen {
     using UnityEngine;
-    using Json;
-    using RedBlueGames.Tools.TextTyper;
     using UnityStandardAssets.ImageEffects;
-    using Services;
 
     public class BallBlastMain : MonoBehaviour {
         public static FStage stageBackground;

@@ -12,6 +12,11 @@ namespace JalneRen
 		SecondChance = 5,
 		GameOver = 6,
 		Ending = 7,
-		nrOfStates = 8;
+		FadingOut = 8,
+		FadingIn = 9,
+		WaitForSecondChance = 10,
+		FirstTouch = 11,
+		nrOfStates = 12,
+		MAX = nrOfStates;
 	}
 }

@@ -81,7 +81,7 @@ namespace JalneRen
 
         public double GetMinutesSinceLastPayout()
         {
-            return 0d;
+            return (DateTime.Now - lastPayoutTime).TotalMinutes;
         }
 
         public void PayoutDone()

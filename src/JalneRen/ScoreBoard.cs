@@ -444,7 +444,7 @@ namespace JalneRen {
 		/// <summary>
 		/// Show score board
 		/// </summary>
-		public void ShowGameOver(float delay) {
+		public void ShowGameOver(float delay = 0.0f) {
 			this.UpdateColors();
 			if (! this.isOnStage) {
             	BallBlastMain.stageGui.AddChild(ScoreBoard.instance);

@@ -2,7 +2,7 @@
  * A lazily created singleton component that can replace clips in AudioController items with sound
  * files from disk. The instance getter makes its GameObject, Awake loads the BGM clip from
  * Resources, and Init adds an AudioSource and switches the scan folder to Assets/ inside the
- * editor. ReloadSounds lists that folder. For each ogg or wav file it starts a coroutine that
+ * editor, then calls ReloadSounds, which lists that folder. For each ogg or wav file it starts a coroutine that
  * loads the file, derives an item name and sub-index from the file name, and assigns the clip.
  */
 using System.IO;
@@ -66,6 +66,8 @@ namespace JalneRen
             {
 				absolutePath = "Assets/";
             }
+
+			ReloadSounds();
 		}
 
         void ReloadSounds()
@@ -200,6 +202,7 @@ namespace JalneRen
 
 		public void SetVolume(string categoryId, float volume)
 		{
+			AudioController.SetCategoryVolume(categoryId, volume);
 		}
 
 		public void Pause()
@@ -232,6 +235,7 @@ namespace JalneRen
 
 		public void PlaySound(string soundId)
 		{
+			AudioController.Play(soundId);
 		}
 
 		public void StopSound(string soundId)
@@ -241,11 +245,12 @@ namespace JalneRen
 
 		public void PlaySound(string soundId, float pitch, float volume = 1)
 		{
+			AudioController.Play(soundId, volume, 0, pitch);
 		}
 		
 		public void PlaySoundDelayed(string soundId, float delay)
 		{
-			
+			AudioController.Play(soundId, 1, delay);
 		}
 
 		public void PlaySoundDelayed(string soundId, float delay, float pitch)

@@ -1,0 +1,4 @@
+// A quad of a drawn border (FDrawingBorder only names it).
+public class FDrawingQuad
+{
+}

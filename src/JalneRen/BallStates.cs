@@ -1,0 +1,9 @@
+namespace JalneRen
+{
+	public enum BallStates
+	{
+		Appearing,
+		Normal,
+		Obsolete
+	}
+}

@@ -1,0 +1,10 @@
+namespace JalneRen
+{
+	public enum BossMessageStates
+	{
+		Closed,
+		Opening,
+		Open,
+		Closing
+	}
+}

@@ -1,0 +1,6 @@
+namespace JalneRen
+{
+	public enum BossStates
+	{
+	}
+}

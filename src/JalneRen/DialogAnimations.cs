@@ -1,0 +1,14 @@
+namespace JalneRen
+{
+	public enum DialogAnimations
+	{
+		None,
+		Instant,
+		SlideUp,
+		SlideDown,
+		SlideLeft,
+		SlideRight,
+		GrowShrink,
+		GrowShrinkAlpha
+	}
+}

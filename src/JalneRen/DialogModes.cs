@@ -1,0 +1,9 @@
+namespace JalneRen
+{
+	public enum DialogModes
+	{
+		Fullscreen,
+		FixedSize,
+		Scrolling
+	}
+}

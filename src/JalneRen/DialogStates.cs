@@ -1,0 +1,9 @@
+namespace JalneRen
+{
+	public enum DialogStates
+	{
+		Idle,
+		Opening,
+		Closing
+	}
+}

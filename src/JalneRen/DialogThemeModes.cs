@@ -1,0 +1,8 @@
+namespace JalneRen
+{
+	public enum DialogThemeModes
+	{
+		Normal,
+		Unlock
+	}
+}

@@ -1,0 +1,11 @@
+namespace JalneRen
+{
+	public enum FloaterStates
+	{
+		Appearing,
+		Floating,
+		Collecting,
+		Disappearing,
+		Done
+	}
+}

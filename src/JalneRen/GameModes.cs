@@ -1,0 +1,9 @@
+namespace JalneRen
+{
+	public enum GameModes
+	{
+		Normal,
+		Easy,
+		Levels
+	}
+}

@@ -1,0 +1,9 @@
+namespace JalneRen
+{
+	public enum LevelResult
+	{
+		Unknown,
+		Won,
+		Lost
+	}
+}

@@ -1,0 +1,10 @@
+namespace JalneRen
+{
+	public enum MenuStates
+	{
+		Closed,
+		Opening,
+		Open,
+		Closing
+	}
+}

@@ -1,0 +1,11 @@
+namespace JalneRen
+{
+	public enum PowerUpStates
+	{
+		Appearing,
+		Normal,
+		Opening,
+		Waiting,
+		Done
+	}
+}

@@ -1,0 +1,10 @@
+namespace JalneRen
+{
+	public enum PowerUpTypes
+	{
+		Coins,
+		Freeze,
+		Shield,
+		Split
+	}
+}

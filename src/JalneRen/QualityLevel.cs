@@ -1,0 +1,7 @@
+namespace JalneRen
+{
+	public enum QualityLevel
+	{
+		High
+	}
+}

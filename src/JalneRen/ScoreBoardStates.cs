@@ -1,0 +1,9 @@
+namespace JalneRen
+{
+	public enum ScoreBoardStates
+	{
+		Hidden,
+		Game,
+		Game_Over
+	}
+}

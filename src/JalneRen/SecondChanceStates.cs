@@ -1,0 +1,10 @@
+namespace JalneRen
+{
+	public enum SecondChanceStates
+	{
+		Closed,
+		Opening,
+		Open,
+		Closing
+	}
+}
