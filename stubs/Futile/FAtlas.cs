@@ -7,8 +7,6 @@ using UnityEngine;
 public class FAtlas
 {
 	public string name;
-	public Texture texture;
-	public List<FAtlasElement> elements = new List<FAtlasElement>();
 }
 
 /// <summary>A named image of an atlas; sizes are in points, the uvs cover a blank placeholder.</summary>
@@ -37,15 +35,10 @@ public class FAtlasManager
 
 	public FAtlasManager()
 	{
-		FAtlas atlas = new FAtlas { name = "Futile" };
-		AddElement(atlas, new FAtlasElement("Futile_White", atlas, 16, 16));
+		AddElement(new FAtlasElement("Futile_White", new FAtlas { name = "Futile" }, 16, 16));
 	}
 
-	void AddElement(FAtlas atlas, FAtlasElement element)
-	{
-		atlas.elements.Add(element);
-		_elements[element.name] = element;
-	}
+	void AddElement(FAtlasElement element) { _elements[element.name] = element; }
 
 	static string[] ReadLines(string path)
 	{
@@ -63,15 +56,15 @@ public class FAtlasManager
 			if (line.Length == 0 || line.StartsWith("#")) continue;
 			string[] parts = line.Split(new[] { ' ', '\t' }, 3, StringSplitOptions.RemoveEmptyEntries);
 			if (parts.Length < 3) throw new FutileException("Bad atlas line in " + atlasPath + ": " + line);
-			AddElement(atlas, new FAtlasElement(parts[2].Trim(), atlas, float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture)));
+			AddElement(new FAtlasElement(parts[2].Trim(), atlas, float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture)));
 		}
 		return atlas;
 	}
 
 	public FAtlas LoadAtlasFromTexture(string name, Texture texture)
 	{
-		FAtlas atlas = new FAtlas { name = name, texture = texture };
-		AddElement(atlas, new FAtlasElement(name, atlas, texture == null ? 0 : texture.width, texture == null ? 0 : texture.height));
+		FAtlas atlas = new FAtlas { name = name };
+		AddElement(new FAtlasElement(name, atlas, texture == null ? 0 : texture.width, texture == null ? 0 : texture.height));
 		return atlas;
 	}
 
@@ -88,8 +81,6 @@ public class FAtlasManager
 		}
 		_fonts[name] = font;
 	}
-
-	public bool DoesContainElementWithName(string elementName) { return _elements.ContainsKey(elementName); }
 
 	public FAtlasElement GetElementWithName(string elementName)
 	{
@@ -140,7 +131,6 @@ public class FFont
 		_element = element;
 	}
 
-	public string name { get { return _name; } }
 	public FAtlasElement element { get { return _element; } }
 
 	public FAtlasElement GetElementForChar(char letter) { return char.IsControl(letter) ? null : _element; }
@@ -220,10 +210,7 @@ public class FLabel : FFacetNode
 	}
 
 	public Rect textRect { get { return _textRect; } }
-	public FFont font { get { return _font; } }
 	public virtual Color color { get { return _color; } set { _color = value; _isAlphaDirty = true; } }
-	public float anchorX { get { return _anchorX; } set { _anchorX = value; UpdateLocalPosition(); } }
-	public float anchorY { get { return _anchorY; } set { _anchorY = value; UpdateLocalPosition(); } }
 
 	public override void UpdateDepthMatrixAlpha(bool shouldForceDirty, bool shouldUpdateDepth)
 	{

@@ -117,7 +117,6 @@ public class FNode
 	public void ListenForUpdate(Action handler) { SetListener(ref _onUpdate, handler, false); }
 	public void RemoveListenForUpdate() { SetListener(ref _onUpdate, null, false); }
 	public void ListenForPreUpdate(Action handler) { SetListener(ref _onPreUpdate, handler, true); }
-	public void RemoveListenForPreUpdate() { SetListener(ref _onPreUpdate, null, true); }
 
 	void SetListener(ref Action slot, Action handler, bool pre)
 	{
@@ -168,13 +167,6 @@ public class FContainer : FNode
 		if (_isOnStage) node.HandleAddedToStage();
 	}
 
-	public void AddChildAtIndex(FNode node, int index)
-	{
-		AddChild(node);
-		_childNodes.Remove(node);
-		_childNodes.Insert(Math.Max(0, Math.Min(index, _childNodes.Count)), node);
-	}
-
 	public void RemoveChild(FNode node)
 	{
 		if (node.container != this) return;
@@ -186,7 +178,6 @@ public class FContainer : FNode
 	public void RemoveAllChildren() { foreach (FNode node in _childNodes.ToArray()) RemoveChild(node); }
 	public int GetChildCount() { return _childNodes.Count; }
 	public FNode GetChildAt(int index) { return _childNodes[index]; }
-	public int GetChildIndex(FNode node) { return _childNodes.IndexOf(node); }
 
 	/// <summary>other null: to the back; other -1 (any non-node): to the front; else behind (offset 0) or in front of (offset 1) other.</summary>
 	internal void Reorder(FNode node, object other, int offset)
@@ -246,7 +237,6 @@ public class FGameObjectNode : FNode
 	public bool shouldDestroyOnRemoveFromStage = true;
 
 	protected FGameObjectNode() { }
-	public FGameObjectNode(GameObject gameObject, bool shouldLinkPosition, bool shouldLinkRotation, bool shouldLinkScale) { Init(gameObject, shouldLinkPosition, shouldLinkRotation, shouldLinkScale); }
 
 	protected void Init(GameObject gameObject, bool shouldLinkPosition, bool shouldLinkRotation, bool shouldLinkScale)
 	{

@@ -136,11 +136,9 @@ public class FSprite : FFacetNode
 
 	public float anchorX { get { return _anchorX; } set { _anchorX = value; UpdateLocalVertices(); } }
 	public float anchorY { get { return _anchorY; } set { _anchorY = value; UpdateLocalVertices(); } }
-	public void SetAnchor(float x, float y) { _anchorX = x; _anchorY = y; UpdateLocalVertices(); }
 
 	/// <summary>The drawn rectangle in the sprite's own space (before its scale).</summary>
 	public Rect textureRect { get { return _localRect; } }
-	public Rect localRect { get { return _localRect; } }
 }
 
 /// <summary>A sprite stretched to width x height with fixed insets (top, right, bottom, left).</summary>
@@ -167,11 +165,11 @@ public class FSliceSprite : FSprite
 	public override float height { get { return _height; } set { _height = value; UpdateLocalVertices(); } }
 }
 
-/// <summary>A sprite with parts wiped away from its sides (amounts 0..1); the wipe is only kept.</summary>
+/// <summary>A sprite shown only in part (amounts 0..1 from the left and the top); the amounts are only kept.</summary>
 public class FWipeSprite : FSprite
 {
 	public FWipeSprite(string elementName) : base(elementName) { }
-	public float wipeLeftAmount = 1, wipeRightAmount = 1, wipeTopAmount = 1, wipeBottomAmount = 1;
+	public float wipeLeftAmount = 1, wipeTopAmount = 1;
 }
 
 /// <summary>A sprite shown as a pie of percentage (0..1) from baseAngle; the share is only kept.</summary>

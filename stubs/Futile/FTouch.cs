@@ -6,8 +6,8 @@ using UnityEngine;
 /// <summary>A touch in global points (origin at the screen centre, y up).</summary>
 public class FTouch
 {
-	public int fingerId, tapCount;
-	public Vector2 position, deltaPosition;
+	public int fingerId;
+	public Vector2 position;
 	public TouchPhase phase;
 }
 
@@ -28,7 +28,6 @@ public class FTouchManager
 	readonly List<FSingleTouchableInterface> _targets = new List<FSingleTouchableInterface>();
 	FSingleTouchableInterface _captured;
 	int _capturedFinger = -1;
-	public bool isEnabled = true;
 
 	public void AddSingleTouchTarget(FSingleTouchableInterface target) { if (!_targets.Contains(target)) _targets.Add(target); }
 	public void RemoveSingleTouchTarget(FSingleTouchableInterface target) { _targets.Remove(target); }
@@ -46,13 +45,12 @@ public class FTouchManager
 		{
 			FTouch touch = new FTouch
 			{
-				fingerId = t.fingerId, tapCount = t.tapCount, phase = t.phase,
-				position = new Vector2((t.position.x - Futile.screen.pixelWidth / 2) * Futile.displayScaleInverse, (t.position.y - Futile.screen.pixelHeight / 2) * Futile.displayScaleInverse),
-				deltaPosition = t.deltaPosition * Futile.displayScaleInverse
+				fingerId = t.fingerId, phase = t.phase,
+				position = new Vector2((t.position.x - Futile.screen.pixelWidth / 2) * Futile.displayScaleInverse, (t.position.y - Futile.screen.pixelHeight / 2) * Futile.displayScaleInverse)
 			};
 			if (t.phase == TouchPhase.Began)
 			{
-				if (!isEnabled || _captured != null) continue;
+				if (_captured != null) continue;
 				Dictionary<FNode, int> order = new Dictionary<FNode, int>();
 				int next = 0;
 				foreach (FStage stage in Futile.stages) next = Order(order, stage, next);
@@ -90,7 +88,7 @@ public class FButton : FContainer, FSingleTouchableInterface
 	bool _hasHitRect, _hasColors;
 	public float expansionAmount = 10;
 
-	public event Action<FButton> SignalPress, SignalRelease, SignalReleaseOutside;
+	public event Action<FButton> SignalPress, SignalRelease;
 
 	public FButton(string upElementName, string downElementName = null)
 	{
@@ -162,12 +160,7 @@ public class FButton : FContainer, FSingleTouchableInterface
 		bool inside = IsInside(touch, expansionAmount);
 		SetDown(false);
 		if (inside) SignalRelease?.Invoke(this);
-		else SignalReleaseOutside?.Invoke(this);
 	}
 
-	public virtual void HandleSingleTouchCanceled(FTouch touch)
-	{
-		SetDown(false);
-		SignalReleaseOutside?.Invoke(this);
-	}
+	public virtual void HandleSingleTouchCanceled(FTouch touch) { SetDown(false); }
 }

@@ -24,7 +24,6 @@ public class FutileParams
 	public FResolutionLevelPickDimension resolutionLevelPickDimension = FResolutionLevelPickDimension.Longest;
 	public bool shouldLerpToNearestResolutionLevel;
 	public int targetFrameRate = 60;
-	public Color backgroundColor = Color.black;
 
 	public FutileParams(bool supportsLandscapeLeft, bool supportsLandscapeRight, bool supportsPortrait, bool supportsPortraitUpsideDown) { }
 
@@ -40,7 +39,6 @@ public class FutileParams
 public class FScreen
 {
 	public float width, height, halfWidth, halfHeight, pixelWidth, pixelHeight;
-	public FResolutionLevel resLevel;
 }
 
 /// <summary>Global coordinates: origin at the screen centre, y up, in points.</summary>
@@ -61,7 +59,6 @@ public class Futile : MonoBehaviour
 	public Camera camera;
 
 	public event Action SignalUpdate { add { _update += value; } remove { _update -= value; } }
-	public event Action SignalPreUpdate { add { _preUpdate += value; } remove { _preUpdate -= value; } }
 	internal static void Listen(Action handler, bool pre, bool add)
 	{
 		if (pre) { if (add) _preUpdate += handler; else _preUpdate -= handler; }
@@ -90,14 +87,13 @@ public class Futile : MonoBehaviour
 		resourceScale = level.resourceScale;
 		resourceScaleInverse = 1 / resourceScale;
 		resourceSuffix = level.resourceSuffix;
-		screen = new FScreen { resLevel = level, pixelWidth = Screen.width, pixelHeight = Screen.height, width = Screen.width * displayScaleInverse, height = Screen.height * displayScaleInverse };
+		screen = new FScreen { pixelWidth = Screen.width, pixelHeight = Screen.height, width = Screen.width * displayScaleInverse, height = Screen.height * displayScaleInverse };
 		screen.halfWidth = screen.width / 2;
 		screen.halfHeight = screen.height / 2;
 		GameObject cameraObject = new GameObject("FCamera");
 		camera = cameraObject.AddComponent<Camera>();
 		camera.orthographic = true;
 		camera.orthographicSize = screen.halfHeight;
-		camera.backgroundColor = p.backgroundColor;
 		camera.clearFlags = CameraClearFlags.SolidColor;
 		Camera.main = camera;
 	}

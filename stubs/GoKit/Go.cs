@@ -29,12 +29,11 @@ public class TweenConfig
 
 public class GoTween
 {
-	public readonly object target;
-	public readonly float duration;
+	readonly object target;
+	readonly float duration;
 	readonly TweenConfig _config;
 	float _elapsed;
 	float[] _start, _end;
-	public bool isComplete { get; private set; }
 
 	internal GoTween(object target, float duration, TweenConfig config)
 	{
@@ -96,7 +95,6 @@ public class GoTween
 		float t = duration <= 0 ? 1 : Math.Min(1, (_elapsed - _config.delay) / duration), e = t >= 1 ? 1 : Ease(_config.easeType, t);
 		for (int i = 0; i < n; i++) Set(_config.props[i].Key, _start[i] + (_end[i] - _start[i]) * e);
 		if (t < 1) return false;
-		isComplete = true;
 		if (_config.removeNode && target is FNode node) node.RemoveFromContainer();
 		return true;
 	}

@@ -24,7 +24,7 @@ namespace UnityEngine
 		public delegate void FontTextureRebuildCallback();
 		public FontTextureRebuildCallback textureRebuildCallback;
 		public Material material = new Material(Shader.Find("GUI/Text Shader")) { mainTexture = new Texture2D(256, 256) };
-		public int fontSize = 32;
+		public int fontSize = 16;
 		public int lineHeight { get { return (int)(fontSize * LineHeight); } }
 		public Font() { }
 		public Font(string name) { this.name = name; }
@@ -56,10 +56,11 @@ namespace UnityEngine
 
 		internal override void Added() { if (gameObject.GetComponent<MeshRenderer>() == null) gameObject.AddComponent<MeshRenderer>(); }
 
-		/// <summary>World bounds from the text: widest line (rich-text tags skipped) by the number of lines, scaled by the transform, placed by the anchor.</summary>
+		/// <summary>World bounds from the text (a glyph of font size N is N/10 world units high, as in Unity): widest line (rich-text tags skipped) by the number of lines, scaled by the transform, placed by the anchor.</summary>
 		internal Bounds Bounds()
 		{
-			int size = fontSize != 0 ? fontSize : font != null ? font.fontSize : 13, lines = 1, n = 0, widest = 0;
+			float size = 0.1f * (fontSize != 0 ? fontSize : font != null ? font.fontSize : 13);
+			int lines = 1, n = 0, widest = 0;
 			bool tag = false;
 			foreach (char c in text ?? "")
 			{

@@ -2,6 +2,9 @@ using JalneRen;
 using UnityEngine;
 using Xunit;
 
+// Tests share the engine stand-in's static state (frames, PlayerPrefs, the working folder).
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class MathTests
 {
 	[Theory]
