@@ -45,17 +45,20 @@ namespace JalneRen
             this._buttonLanguageBadge = this.buttonLanguage.AddBadge("Button_Language");
 
             this._subButtons.Add(this.buttonLanguage);
+            AddChild(this.buttonLanguage);
 
             this.buttonLanguage.alpha = 0f;
 
             this.buttonSettings = NMButton.Create("Button_Round_Small");
             this._buttonSettingsBadge = this.buttonSettings.AddBadge("Button_Settings");
+            AddChild(this.buttonSettings);
 
             CreateThemesButton();
             CreateCannonsButton();
 
             this._subButtonBackground = new FSliceSprite("Shadow", this.buttonSettings.sprite.width, 0f, 5f, 5f, 5f, 5f);
 
+            AddChild(this._subButtonBackground);
             this._subButtonBackground.anchorY = 0;
             this._subButtonBackground.MoveToBack();
 

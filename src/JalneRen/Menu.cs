@@ -69,6 +69,9 @@ namespace JalneRen
 			_logoShadow.color = ThemeManager.instance.shadowColor;
 			_logoShadow.x = 3f;
 			_logoShadow.y = -3f;
+			_logoContainer.AddChild(_logoShadow);
+			_logo = new FSprite("Logo");
+			_logoContainer.AddChild(_logo);
 			_logoContainer.rotation = -10f;
 
 			_statContainer = new FSpacer(FSpacerType.Horizontal, false);
@@ -84,11 +87,12 @@ namespace JalneRen
 			_recordLabel.y = -3f;
 			_recordSpacer.AddChild(_recordLabel);
 			_recordSpacer.UpdatePositions();
+			_statContainer.AddChild(_recordSpacer);
 
 			_statContainer.UpdatePositions();
 			_logoContainer.AddChild(_statContainer);
 			_statContainer.x = 0;
-			_statContainer.y = 0.5f - _recordSpacer.halfHeight - Defines.GUI_SPACING;
+			_statContainer.y = -_logo.height * 0.5f - _recordSpacer.halfHeight - Defines.GUI_SPACING;
 
 			_levelSpacer = new FSpacer(FSpacerType.Horizontal, false);
 			_levelLabel = new NMLabel(Assets.font, "Level 1", Defines.textFontSize);

@@ -26,7 +26,7 @@ public class FMatrix
 	public Vector2 InverseTransform(Vector2 v)
 	{
 		float det = a * d - b * c, x = v.x - tx, y = v.y - ty;
-		return det == 0 ? Vector2.zero : new Vector2((d * x - c * y) / det, (a * y - b * x) / det);
+		return new Vector2((d * x - c * y) / det, (a * y - b * x) / det);
 	}
 
 	public void ApplyVector3FromLocalVector2(ref Vector3 target, Vector2 local, float z = 0)

@@ -7,7 +7,7 @@ public static class FScreenListing
 {
 	/// <summary>One line per stage, then per visible node on it in draw order (depth-first): kind, [button], "text" or
 	/// element name, global centre (x, y) and size WxH in points (the coordinates touches use). Plain containers get no
-	/// line, a button's own sprite is its [button] line; nodes that are hidden, fully transparent (alpha up the tree) or off the screen are left out.</summary>
+	/// line, a button's own sprite is its [button] line; nodes that are hidden, fully transparent (alpha up the tree) or off the screen are left out; a wipe sprite gives its shown part.</summary>
 	public static List<string> Describe()
 	{
 		List<string> lines = new List<string>();
@@ -41,7 +41,11 @@ public static class FScreenListing
 		Rect local = new Rect(0, 0, 0, 0);
 		if (node is FButton button) { what = "[button] " + button.sprite.element.name; local = button.hitRect; }
 		else if (node is FLabel label) { what = Quote(label.text); local = label.textRect; }
-		else if (node is FSprite sprite) { what = sprite.element.name; local = sprite.textureRect; }
+		else if (node is FSprite sprite)
+		{
+			what = sprite.element.name; local = sprite.textureRect;
+			if (sprite is FWipeSprite w) local = new Rect(local.x, local.yMax - local.height * w.wipeTopAmount, local.width * w.wipeLeftAmount, local.height * w.wipeTopAmount);
+		}
 		else if (node is FFacetNode) what = "";
 		else if (node is FGameObjectNode g && g.gameObject != null)
 		{
@@ -65,7 +69,7 @@ public static class FScreenListing
 
 	static void Add(List<string> lines, FNode node, string what, float x, float y, float w, float h)
 	{
-		if (Math.Abs(x) - w / 2 > Futile.screen.halfWidth || Math.Abs(y) - h / 2 > Futile.screen.halfHeight) return;
+		if (Math.Abs(x) - w / 2 >= Futile.screen.halfWidth || Math.Abs(y) - h / 2 >= Futile.screen.halfHeight) return;
 		lines.Add(node.GetType().Name + (what.Length > 0 ? " " + what : "") + " (" + Math.Round(x) + ", " + Math.Round(y) + ") " + Math.Round(w) + "x" + Math.Round(h));
 	}
 }
