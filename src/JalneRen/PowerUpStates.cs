@@ -3,7 +3,8 @@ namespace JalneRen
 	public enum PowerUpStates
 	{
 		Appearing,
-		Normal,
+		// The container flies in and takes hits in Appearing; the game's bullet check asks for Normal.
+		Normal = Appearing,
 		Opening,
 		Waiting,
 		Done
