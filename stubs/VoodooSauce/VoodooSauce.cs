@@ -1,4 +1,4 @@
-// Stand-in for the ad, billing and cohort SDK: rewarded videos available, ads logged, purchases unpaid unless a test sets paid.
+// Stand-in for the ad, billing and cohort SDK: rewarded videos available, ads logged, purchases always unpaid.
 using System;
 using UnityEngine;
 
@@ -19,7 +19,6 @@ public class VoodooSauceManager
 {
 	public static readonly VoodooSauceManager instance = new VoodooSauceManager();
 	public const string extraLivesProductId = "extra_lives";
-	public static bool paid; // only tests set it: purchases then succeed
 	public bool initializeSucces;
 	public bool buying;
 	public event Action<string> PurchaseEnded;
@@ -30,8 +29,7 @@ public class VoodooSauceManager
 
 	public void StartPurchase(string productId)
 	{
-		HostLog.Write("purchase", productId + (paid ? " paid" : " unpaid"));
-		if (paid) { if (PurchaseEnded != null) PurchaseEnded(productId); }
-		else if (PurchaseFailed != null) PurchaseFailed(productId);
+		HostLog.Write("purchase", productId + " unpaid");
+		if (PurchaseFailed != null) PurchaseFailed(productId);
 	}
 }
