@@ -955,6 +955,7 @@ namespace JalneRen
 			_labelTapToContinue.color = ThemeManager.instance.textColor;
 			
 			_pauseSpacer.UpdatePositions();
+			_pauseSpacer.alpha = 1.0f;
 			BallBlastMain.stageGui.AddChild(_pauseSpacer);
 			
 			_labelPaused.alpha = 0;

@@ -212,6 +212,7 @@ namespace JalneRen {
         void OnApplicationPause(bool pauseStatus) {
             if (pauseStatus) {
                 OfflineManager.instance.Save();
+                BallBlastGame.instance.pauseRequested = true;
             }
         }
     }

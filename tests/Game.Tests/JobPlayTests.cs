@@ -80,12 +80,19 @@ public class JobPlayTests
 	public void PauseShowsTheOverlayAndATapContinues()
 	{
 		GameHost host = new GameHost();
-		string output = host.Run("down 0 -100; wait 2; up; tap -162 278; wait 1; screen; tap 0 0; wait 1; screen; quit");
-		int paused = output.IndexOf("[log] state: GameStates.Paused"), playing = output.IndexOf("[log] state: GameStates.Playing");
-		Assert.True(paused > 0 && playing > paused);
-		Assert.Contains("NMLabel \"已暂停\"", output.Substring(paused, playing - paused));
-		Assert.Contains("NMLabel \"点击继续\"", output.Substring(paused, playing - paused));
-		Assert.DoesNotContain("已暂停", output.Substring(playing));
+		// the pause button twice, then the application sent to the background and back
+		string output = host.Run("down 0 -100; wait 2; up; tap -162 278; wait 1; screen; tap 0 0; wait 1; screen; " +
+			"tap -162 278; wait 1; screen; tap 0 0; wait 1; pause; wait 1; resume; wait 1; screen; tap 0 0; wait 1; screen; quit");
+		string[] states = output.Split("[log] state: GameStates.");
+		Assert.Equal(7, states.Length);
+		for (int i = 1; i < states.Length; i += 2)
+		{
+			Assert.StartsWith("Paused", states[i]);
+			Assert.Contains("NMLabel \"已暂停\"", states[i]);
+			Assert.Contains("NMLabel \"点击继续\"", states[i]);
+			Assert.StartsWith("Playing", states[i + 1]);
+			Assert.DoesNotContain("已暂停", states[i + 1]);
+		}
 	}
 
 	[Fact]
