@@ -49,6 +49,12 @@ namespace JalneRen
 
             this.buttonLanguage.alpha = 0f;
 
+            this.buttonSound = NMButton.Create("Button_Round_Small");
+            this._buttonSoundBadge = this.buttonSound.AddBadge("Button_Sound_On");
+
+            this._subButtons.Add(this.buttonSound);
+            AddChild(this.buttonSound);
+
             this.buttonSettings = NMButton.Create("Button_Round_Small");
             this._buttonSettingsBadge = this.buttonSettings.AddBadge("Button_Settings");
             AddChild(this.buttonSettings);

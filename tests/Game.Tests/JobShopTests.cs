@@ -102,10 +102,18 @@ public class JobShopTests
 		Assert.Contains("[sound] Button volume 1 pitch 1", output);
 		Assert.Contains("[sound] Dialog_Open volume 1 pitch 1", output);
 
-		// The saved settings with sound off (no menu button changes it): the category is muted at start.
-		File.WriteAllText(host.prefsFile, host.prefs.Replace("\\\"soundFxOn\\\":true", "\\\"soundFxOn\\\":false"));
-		output = host.Run(script);
+		// The sound button in the settings bar turns effects off: the themes dialog opens in silence.
+		output = host.Run("tap -162 278; wait 1.5; tap -162 164; wait 1; screen; tap -110 278; wait 1; quit");
+		Assert.Contains("FSprite Button_Sound_Off", output);
+		Assert.Contains("\\\"soundFxOn\\\":false", host.prefs);
 		Assert.Contains("[ad] ACT_CMD_INSERT", output);
-		Assert.DoesNotContain("[sound]", output);
+		Assert.DoesNotContain("Dialog_Open", output);
+
+		// After a restart the choice stays (badge and silence) until the button turns effects on again.
+		output = host.Run("tap -162 278; wait 1.5; screen; tap -162 164; wait 1; tap -110 278; wait 1; quit");
+		int badge = output.IndexOf("FSprite Button_Sound_Off");
+		Assert.True(badge > 0 && output.IndexOf("[sound]") > badge);
+		Assert.Contains("[sound] Dialog_Open", output);
+		Assert.Contains("\\\"soundFxOn\\\":true", host.prefs);
 	}
 }
