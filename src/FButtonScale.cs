@@ -132,13 +132,13 @@ public class FButtonScale : FButton
 			downTime += Time.deltaTime;
 			if (_sliceSprite != null)
 			{
-				_sliceSprite.scale = NMMath.Merge(scale, 0.9f, 5 * Time.fixedDeltaTime);
+				_sliceSprite.scale = NMMath.Merge(_sliceSprite.scale, 0.9f, 5 * Time.fixedDeltaTime);
 
 			}
 			else
 			{
 				
-				sprite.scale = NMMath.Merge(scale, 0.9f, 5 * Time.fixedDeltaTime);
+				sprite.scale = NMMath.Merge(sprite.scale, 0.9f, 5 * Time.fixedDeltaTime);
 			}
 
 			if (label != null)
@@ -162,11 +162,11 @@ public class FButtonScale : FButton
 			downTime = 0;
 			if (_sliceSprite != null)
 			{
-				_sliceSprite.scale = NMMath.Merge(scale, 1, 5 * Time.fixedDeltaTime);
+				_sliceSprite.scale = NMMath.Merge(_sliceSprite.scale, 1, 5 * Time.fixedDeltaTime);
 			}
 			else
 			{
-				sprite.scale = NMMath.Merge(scale, 1, 5 * Time.fixedDeltaTime);
+				sprite.scale = NMMath.Merge(sprite.scale, 1, 5 * Time.fixedDeltaTime);
 			}
 
 			if (label != null)

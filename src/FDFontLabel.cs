@@ -4,6 +4,7 @@
  * from the font's layout. The label adds itself to the font's label list. The stage is told to
  * rebuild only when the number of quads changes.
  */
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -36,7 +37,7 @@ public class FDFontLabel : FLabel
 		shader = FShader.AdditiveColor;
 		Init(FFacetType.Quad,_font.element,0);
 		CreateTextQuads();
-		fontUsed.labels.Add(this);
+		fontUsed.labels.Add(new WeakReference<FDFontLabel>(this));
 	}
 	
 	public override string text
@@ -81,7 +82,7 @@ public class FDFontLabel : FLabel
 	~FDFontLabel()
 	{
 		FDynamicFont fontUsed = (FDynamicFont)_font;
-		fontUsed.labels.Remove(this);
+		fontUsed.labels.RemoveAll(reference => { FDFontLabel label; return !reference.TryGetTarget(out label); });
 	}
 	
 	public override void HandleAddedToStage()

@@ -19,10 +19,10 @@ public class FDynamicFont : FFont
 	public Font dynamicFont;
 	
 	/// <summary>
-	/// Labels told to refresh when the texture is rebuilt; nothing in this class adds or removes
-	/// entries.
+	/// Labels told to refresh when the texture is rebuilt, held weakly so a discarded label can be
+	/// collected; nothing in this class adds or removes entries.
 	/// </summary>
-	public List<FDFontLabel> labels = new List<FDFontLabel>();
+	public List<WeakReference<FDFontLabel>> labels = new List<WeakReference<FDFontLabel>>();
 
 	public FDynamicFont (string fontname, FAtlasElement element) : base(fontname, element) {}
 	
@@ -64,9 +64,10 @@ public class FDynamicFont : FFont
 	/// </summary>
 	private void OnFontRebuilt()
 	{
-		foreach(FDFontLabel label in this.labels)
+		foreach(WeakReference<FDFontLabel> reference in this.labels)
 		{
-			label.MarkHasChanged();
+			FDFontLabel label;
+			if(reference.TryGetTarget(out label)) label.MarkHasChanged();
 		}
 	}
   
@@ -122,7 +123,7 @@ public class FDynamicFont : FFont
 		float maxY = float.MinValue;
 		// Each '\n' moves current_y down by this amount, so later lines get more negative y
 		// values.
-		float lineHeight = dynamicFontSize + labelTextParams.scaledLineHeightOffset + labelTextParams.scaledLineHeightOffset;
+		float lineHeight = dynamicFontSize + labelTextParams.scaledLineHeightOffset + _textParams.scaledLineHeightOffset;
 		
 		for(int i = 0; i < length; i++)
 		{
@@ -162,7 +163,7 @@ public class FDynamicFont : FFont
 				
 				// This step is added before every glyph, including the first, so a line of k
 				// glyphs gets k kerning steps.
-				var kerningOffset =  labelTextParams.scaledKerningOffset + labelTextParams.scaledKerningOffset;
+				var kerningOffset =  labelTextParams.scaledKerningOffset + _textParams.scaledKerningOffset;
 				
     			current_x += kerningOffset;
 				

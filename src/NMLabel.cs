@@ -216,9 +216,9 @@ public class NMLabel : FGameObjectNode
 			if(doNewline){
 				this.textMesh.text += "\n";
 			}
-			// Passes the remaining line budget, maxLines minus lines used so far, or -1 for no
-			// limit.
-			this.textMesh.text += this.wrapLine(lit, wantedWidth, (maxLines == -1) ? -1 : maxLines-nlines);
+			// Passes the line breaks still allowed, one less than the lines left of maxLines, or -1
+			// for no limit.
+			this.textMesh.text += this.wrapLine(lit, wantedWidth, (maxLines == -1) ? -1 : maxLines-nlines-1);
 			
 			nlines++;
 			// Counts source lines, not wrapped lines, and drops every source line after maxLines.
@@ -339,11 +339,15 @@ public class NMLabel : FGameObjectNode
 
 			// start a new line if we've gone too far (*without* changing word content)
 			if(wordStack + a >= w){
-				// A single word wider than w is broken here. The part so far ends the line, with
-				// no newline added when maxLines is 0, and the current character starts a fresh
-				// word.
-				stack = wordStack;// holding word size still present, now add new character
-				wrapped = (maxLines == 0) ? wrapped + word : wrapped + word + "\n";
+				// A single word wider than w is broken here. The part so far ends the line, or ends
+				// the text once maxLines is reached, and the current character starts a fresh word
+				// on the new line.
+				if(maxLines != -1 && nlines >= maxLines){
+					wrapped += word;
+					break;
+				}
+				stack = 0;
+				wrapped = wrapped + word + "\n";
 				nlines++;
 				
 				word = c.ToString();

@@ -229,8 +229,10 @@ public class NMMath
 		
 		if(denominator == 0){
 			// Both numerators zero means the segments lie on one line. The method then returns
-			// true and leaves intersection unchanged.
-			return (numerator1 == 0 && numerator2 == 0) ? true : false;
+			// whether their ranges overlap and leaves intersection unchanged.
+			return numerator1 == 0 && numerator2 == 0
+				&& Mathf.Max(Mathf.Min(line1xb, line1xe), Mathf.Min(line2xb, line2xe)) <= Mathf.Min(Mathf.Max(line1xb, line1xe), Mathf.Max(line2xb, line2xe))
+				&& Mathf.Max(Mathf.Min(line1yb, line1ye), Mathf.Min(line2yb, line2ye)) <= Mathf.Min(Mathf.Max(line1yb, line1ye), Mathf.Max(line2yb, line2ye));
 		}
 		
 		float A = numerator1 / denominator;
@@ -270,7 +272,10 @@ public class NMMath
 		// OR - more directly; (x1, y1) = A; (x2, y2) = B; (x3, y3) = C; (x4, y4) = D;
 		
 		if(denominator == 0){
-			return (numerator1 == 0 && numerator2 == 0) ? true : false;
+			// On one line, the segments meet where their ranges overlap
+			return numerator1 == 0 && numerator2 == 0
+				&& Mathf.Max(Mathf.Min(line1xb, line1xe), Mathf.Min(line2xb, line2xe)) <= Mathf.Min(Mathf.Max(line1xb, line1xe), Mathf.Max(line2xb, line2xe))
+				&& Mathf.Max(Mathf.Min(line1yb, line1ye), Mathf.Min(line2yb, line2ye)) <= Mathf.Min(Mathf.Max(line1yb, line1ye), Mathf.Max(line2yb, line2ye));
 		}
 		
 		float A = numerator1 / denominator;
@@ -644,19 +649,18 @@ public class NMMath
 	// Wram a value between 0 - range
 	public static int Wrap(int input, int range)
 	{
-		// By adding a large value to input we avoid negative numbers and then
-		// we obtain a value between zero and range using modulus
-		return ((input + range*1000000) % range);
+		// The modulus of a negative input is negative, so range is added once and the modulus
+		// taken again
+		return ((input % range + range) % range);
 	}
 	
 	/// <summary>
-	/// Wrap(−0.5, 2) computes (1999999.5) % 2 = 1.5, and the int version gives Wrap(−1, 10) = 9.
-	/// Inputs must stay above −range × 1000000 to come out non-negative.
+	/// Wrap(−0.5, 2) computes (−0.5 + 2) % 2 = 1.5, and the int version gives Wrap(−1, 10) = 9.
 	/// </summary>
 	public static float Wrap(float input, float range)
 	{
-		// By adding a large value to input we avoid negative numbers and then
-		// we obtain a value between zero and range using modulus
-		return ((input + range*1000000) % range);
+		// The modulus of a negative input is negative, so range is added once and the modulus
+		// taken again
+		return ((input % range + range) % range);
 	}
 }

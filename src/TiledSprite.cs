@@ -34,7 +34,7 @@ public class TiledSprite : FSprite
         // Setting the alpha flag makes the base class compute _alphaColor, which every tile vertex
         // uses.
         this._isAlphaDirty = true;
-        base.UpdateLocalVertices();
+        this.UpdateLocalVertices();
     }
 
     public virtual int tilesX

@@ -123,6 +123,7 @@ public class FFont
 {
 	protected string _name;
 	protected FAtlasElement _element;
+	protected FTextParams _textParams = new FTextParams();
 	public float lineHeight = 10, advance = 10;
 
 	public FFont(string name, FAtlasElement element)

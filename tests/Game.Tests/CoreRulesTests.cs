@@ -138,4 +138,17 @@ public class CoreRulesTests
 		Assert.Equal(-15, a.x);
 		Assert.Equal(15, b.x);
 	}
+
+	[Fact]
+	public void LabelWrappingCutsAWideWordAndKeepsToMaxLines()
+	{
+		// Each glyph of size 20 is 1.1 units wide.
+		var label = new NMLabel(new UnityEngine.Font(), "abcdefghij", 20);
+		label.TruncateToWidth(5);
+		Assert.Equal("abcd", label.text);
+
+		label.text = "ab cd ef";
+		label.FitToWidth(5, 1);
+		Assert.Equal("ab", label.text);
+	}
 }

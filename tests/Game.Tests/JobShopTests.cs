@@ -32,10 +32,11 @@ public class JobShopTests
 		GameHost host = new GameHost();
 		string tabs = "tap 92 -240; wait 0.3; tap -48 -201; wait 0.3; tap 92 -240; wait 0.3; tap 42 -201; wait 0.3; tap 92 -240; wait 0.3; tap -136 -201; wait 0.3; ";
 		host.Run(Play(4));
-		string output = host.Run("wait 2; screen; " + tabs + string.Concat(Enumerable.Repeat("tap 92 -240; wait 0.3; ", 15)) + "screen; quit");
+		string output = host.Run("wait 2; down 92 -240; wait 0.5; screen; move 0 200; up; wait 0.3; screen; " + tabs + string.Concat(Enumerable.Repeat("tap 92 -240; wait 0.3; ", 15)) + "screen; quit");
 		JObject stats = Saved(host, "Stats");
 		int bought = (int)stats["bulletFrequencyUpgradesBought"];
 		long balance = (long)stats["coinsBalance"];
+		Assert.Contains("ButtonUpgrade [button] Button (92, -240) 144x50", output);
 		Assert.Equal(1, (int)stats["bulletPowerUpgradesBought"]);
 		Assert.Equal(1, (int)stats["coinUpgradesBought"]);
 		Assert.InRange(bought, 2, 14);

@@ -74,6 +74,8 @@ public class MathTests
 		Assert.Equal(0.5f, NMMath.Merge(0.45f, 0.5f, 0.08f), 4);
 		Assert.Equal(9, NMMath.Wrap(-1, 10));
 		Assert.Equal(1.5f, NMMath.Wrap(-0.5f, 2f), 3);
+		Assert.Equal(3590, NMMath.Wrap(-10, 3600));
+		Assert.Equal(0.25f, NMMath.Wrap(720.25f, 360f), 3);
 	}
 
 	[Fact]
