@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Newtonsoft.Json.Linq;
 using JsonFx.Json;
@@ -122,11 +123,11 @@ namespace JalneRen
                 var wheelElement = (string)data["wheelElement"];
                 var rotateWheels = (string)data["rotateWheels"];
 
-                var shadowWidth = float.Parse((string)data["shadowWidth"]);
-                var cannonY = float.Parse((string)data["cannonY"]);
-                var wheelLeftX = float.Parse((string)data["wheelLeftX"]);
-                var wheelRightX = float.Parse((string)data["wheelRightX"]);
-                var wheelsY = float.Parse((string)data["wheelsY"]);
+                var shadowWidth = float.Parse((string)data["shadowWidth"], CultureInfo.InvariantCulture);
+                var cannonY = float.Parse((string)data["cannonY"], CultureInfo.InvariantCulture);
+                var wheelLeftX = float.Parse((string)data["wheelLeftX"], CultureInfo.InvariantCulture);
+                var wheelRightX = float.Parse((string)data["wheelRightX"], CultureInfo.InvariantCulture);
+                var wheelsY = float.Parse((string)data["wheelsY"], CultureInfo.InvariantCulture);
 
         		this.AddCannonInfo(cannonId, 
                                    cannonElement, wheelElement, rotateWheels == "true", 

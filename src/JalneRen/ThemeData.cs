@@ -10,6 +10,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using JsonFx.Json;
 using UnityEngine.SceneManagement;
 
@@ -141,8 +142,8 @@ namespace JalneRen
 				string cloudElement = (string)values["cloudElement"];
 				string ballElement = (string)values["ballElement"];
 				string ballHighlightElement = (string)values["ballHighlightElement"];
-				float ballTextOffsetY = float.Parse((string)values["ballTextOffsetY"]);
-				float backgroundOffsetY = float.Parse((string)values["backgroundOffsetY"]);
+				float ballTextOffsetY = float.Parse((string)values["ballTextOffsetY"], CultureInfo.InvariantCulture);
+				float backgroundOffsetY = float.Parse((string)values["backgroundOffsetY"], CultureInfo.InvariantCulture);
 				
 				this.AddThemeInfo(themeId, textId, unlockStat, unlockValue, backgroundTopElement, backgroundBottomElement, backgroundTileElement, backgroundStretchedElement, cloudElement, ballElement, ballHighlightElement, ballTextOffsetY, backgroundOffsetY);
 			}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using JalneRen;
@@ -54,6 +55,24 @@ public class DataTests
 			AssertElement(atlases, c.cannonElement, "Cannon " + c.cannonId);
 			AssertElement(atlases, c.wheelElement, "Cannon " + c.cannonId);
 		}
+	}
+
+	[Fact]
+	public void ThemesAndCannonsLoadUnderALocaleWithAnotherMinusSign()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("ar-SA");
+		try
+		{
+			ThemeData.instance.Init();
+			CannonData.instance.Init();
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+		Assert.Equal(-1f, ThemeData.instance.GetThemeInfo("Volcano").ballTextOffsetY);
+		Assert.Equal(-7f, CannonData.instance.GetCannonInfo("Default").wheelLeftX);
 	}
 
 	[Fact]
