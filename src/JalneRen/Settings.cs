@@ -80,7 +80,7 @@ namespace JalneRen
         public void Reset()
         {
             _instance = new Settings();
-            Save();
+            _instance.Save();
         }
     }
 }

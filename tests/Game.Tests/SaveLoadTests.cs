@@ -36,6 +36,18 @@ public class SaveLoadTests : IDisposable
 	}
 
 	[Fact]
+	public void SettingsResetStoresTheDefaults()
+	{
+		Settings.instance.soundFxOn = false;
+		Settings.instance.Save();
+
+		Settings.instance.Reset();
+		Settings.instance.Load();
+
+		Assert.True(Settings.instance.soundFxOn);
+	}
+
+	[Fact]
 	public void OfflineManagerKeepsItsPayoutTimeThroughTheDateConverter()
 	{
 		DateTime payout = new DateTime(2021, 3, 4, 5, 6, 7);
