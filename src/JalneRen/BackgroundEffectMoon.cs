@@ -23,7 +23,7 @@ namespace JalneRen
 			{
 				FSprite star = new FSprite("Space_Star");
 				star.color = RXColor.GetColorFromHex (0x1B5F82);
-				star.x = NMRandom.Range(-Core.gameHalfWidth, Core.gameHalfHeight);
+				star.x = NMRandom.Range(-Core.gameHalfWidth, Core.gameHalfWidth);
 				star.y = NMRandom.Range(-Core.gameHalfHeight * 0.5f, Core.gameHalfHeight);
 				star.scale = NMRandom.Range(0.15f, 0.3f);
 				star.rotation = NMRandom.Float(360.0f);
@@ -74,7 +74,7 @@ namespace JalneRen
 				
 				if (_starProgress[i] >= 1.0f)
 				{
-					star.x = NMRandom.Range(-Core.gameHalfWidth, Core.gameHalfHeight);
+					star.x = NMRandom.Range(-Core.gameHalfWidth, Core.gameHalfWidth);
 					star.y = NMRandom.Range(-Core.gameHalfHeight * 0.5f, Core.gameHalfHeight);
 					star.scale = NMRandom.Range(0.15f, 0.3f);
 					_starProgress[i] = 0.0f;
