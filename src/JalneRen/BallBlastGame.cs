@@ -1952,7 +1952,7 @@ namespace JalneRen
 								SpawnPowerUpCoins(boss.x, boss.y, 3.0f);
 							}
 
-							if (Core.gameMode == GameModes.Levels && Stats.instance.bossPowerHitsInCurrentLevel >= Stats.instance.bossPowerHitsInCurrentLevel)
+							if (Core.gameMode == GameModes.Levels && Stats.instance.bossPowerHitsInCurrentLevel >= Stats.instance.bossPowerInCurrentLevel)
 							{
 								_levelResult = LevelResult.Won;
 							}
