@@ -115,15 +115,20 @@ namespace JalneRen
 		private IEnumerator loadFile(string path)
 		{
 			WWW www = new WWW("file://" + path);
-			AudioClip myAudioClip = www.GetAudioClip();
-			// Yields the WWW until the clip reports it is ready to play. GetAudioClip(false) then
-			// takes a non-3D clip.
-			while (myAudioClip.isReadyToPlay == false)
+			AudioClip myAudioClip = www.GetAudioClip(false);
+			// Yields the WWW until the non-3D clip reports it is ready to play or the request fails.
+			while (myAudioClip.isReadyToPlay == false && www.error == null)
 			{
 				yield return www;
 			}
+			string error = www.error;
+			www.Dispose();
+			if (error != null)
+			{
+				yield break;
+			}
 
-			AudioClip clip = www.GetAudioClip(false);
+			AudioClip clip = myAudioClip;
 			// Strips backslash folders, then the extension, then slash folders, so
 			// Sounds\Gun/Gun_Shot_2.wav becomes Gun_Shot_2.
 			string[] parts = path.Split('\\');
