@@ -203,7 +203,7 @@ namespace JalneRen
 			// each save.
 			CheckDailyRecordAndConsecutiveDays();
 			
-			ResetSessionRecord();
+			_instance.ResetSessionRecord();
 			_instance.ResetForNewGame();
 			_instance.ResetForNewLevel();
 			
@@ -327,8 +327,7 @@ namespace JalneRen
 		public void ResetSessionRecord()
 		{
 			// The flag is read and cleared on the object this is called on, but the records
-			// cleared belong to the shared instance. When Load calls it, these are the old object
-			// and the newly loaded one.
+			// cleared belong to the shared instance.
 			if (!skipNextSessionReset)
 			{
 				_instance.scoreSessionRecord = 0;
