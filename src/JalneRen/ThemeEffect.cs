@@ -38,6 +38,7 @@ namespace JalneRen
 			// The loop ends only because PutObject takes each object out of the objects list.
 			while(_flashes.objects.Count>0) {
 				Flash obj = _flashes.objects[0];
+				obj.Reset();
 				obj.RemoveFromContainer();
 				_flashes.PutObject(obj);
 			}
