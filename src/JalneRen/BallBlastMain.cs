@@ -202,8 +202,8 @@ namespace JalneRen {
 
         void SetupSafeArea() {
             Rect safeArea = Screen.safeArea;
-            Core.safeAreaTop = ((safeArea.y + 50) * Futile.displayScaleInverse);
-            Core.safeAreaBottom = ((Futile.screen.pixelHeight - safeArea.height - safeArea.y + 25) * Futile.displayScaleInverse);
+            Core.safeAreaTop = ((Futile.screen.pixelHeight - safeArea.height - safeArea.y + 50) * Futile.displayScaleInverse);
+            Core.safeAreaBottom = ((safeArea.y + 25) * Futile.displayScaleInverse);
         }
 
         void OnApplicationFocus(bool focusStatus) {
