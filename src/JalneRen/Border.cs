@@ -204,7 +204,7 @@ namespace JalneRen {
 			}
 
 			// Animate the panic state
-			if (_warningVisibleProgress >= 0) {
+			if (_warningVisibleProgress > 0) {
 				_warningProgress += Core.time * 2;
 
 				Color _c = Color.white;
