@@ -64,18 +64,16 @@ namespace JalneRen
 			float totalUVHeight = _element.uvTopLeft.y - _element.uvBottomLeft.y;
 			float uvHeight = totalUVHeight / _nrOfSections;
 
-			_color.a = alpha;
-
 			for (int i = 0; i < _nrOfSections; i++) {
 				int vertexIndex = firstVertexIndex + i * 4;
 				int vertexIndex1 = firstVertexIndex + i * 4 + 1;
 				int vertexIndex2 = firstVertexIndex + i * 4 + 2;
 				int vertexIndex3 = firstVertexIndex + i * 4 + 3;
 				
-				colors[vertexIndex] = this.color;
-				colors[vertexIndex1] = this.color;
-				colors[vertexIndex2] = this.color;
-				colors[vertexIndex3] = this.color;
+				colors[vertexIndex] = _alphaColor;
+				colors[vertexIndex1] = _alphaColor;
+				colors[vertexIndex2] = _alphaColor;
+				colors[vertexIndex3] = _alphaColor;
 				
 				_concatenatedMatrix.ApplyVector3FromLocalVector2 (ref verticeArray[vertexIndex ], _vertices[vertexIndex  - firstVertexIndex]);
 				_concatenatedMatrix.ApplyVector3FromLocalVector2 (ref verticeArray[vertexIndex1], _vertices[vertexIndex1 - firstVertexIndex]);
