@@ -110,7 +110,7 @@ namespace JalneRen
 				// The 0.25 steps wrap with period four. Sprites 0 and 4, and 1 and 5, therefore
 				// share scale and alpha and differ only in their noise-based rotation.
 				float progress = _attractProgress + i * 0.25f;
-				if (progress > 1) progress -= 1;
+				while (progress > 1) progress -= 1;
 
 				float scale = NMMath.Lerp(0.1f, 0.4f, NMMath.EaseInSine(progress));
 
