@@ -70,7 +70,7 @@ namespace JalneRen
 			Debug.Log("DeviceDiagonalSizeInInches: " + DeviceDiagonalSizeInInches());
 
 			// Disable phone vibration on large phones and tablets
-			if (DeviceDiagonalSizeInInches() > 6.5f)
+			if (Screen.dpi > 0 && DeviceDiagonalSizeInInches() > 6.5f)
 			{
 				Settings.instance.isVibrationAvailable = false;
 			}
