@@ -110,11 +110,11 @@ namespace JalneRen
 
         private void HandleButtonRelease(FButton button)
         {
-            if(_buttonTake != null)
+            if(_buttonTake != null && button == _buttonTake)
             {
                 _buttonTake.SignalRelease -= HandleButtonRelease;
             }
-            if(_buttonTakeX2 != null)
+            if(_buttonTakeX2 != null && button == _buttonTake)
             {
                 _buttonTakeX2.SignalRelease -= HandleButtonRelease;
             }
@@ -136,6 +136,8 @@ namespace JalneRen
 
         private void RewardedVideoComplete()
         {
+            _buttonTake.SignalRelease -= HandleButtonRelease;
+            _buttonTakeX2.SignalRelease -= HandleButtonRelease;
             Stats.instance.coinsBalance += (_coinsEarned * 2);
             Stats.instance.Save();
             Hide(DialogAnimations.SlideUp);
