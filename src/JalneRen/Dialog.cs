@@ -163,6 +163,7 @@ namespace JalneRen{
 			switch (_animation) {
 				case DialogAnimations.Instant:
 					_progress = 1;
+					x = _baseX;
 					break;
 				case DialogAnimations.SlideLeft:
 					float normalizedValue = NMMath.EaseInOutBack(_progress);
