@@ -41,10 +41,12 @@ public class JobPlayTests
 		// a new player's upgrade tabs wait below the screen until a game was played with coins
 		Assert.DoesNotContain("FSprite Button_Speed", first.Substring(0, first.IndexOf("[ad] OnGameStarted")));
 
-		string again = host.Run("wait 1; screen; quit");
+		string again = host.Run("wait 1; screen; wait 2; screen; quit");
 		Assert.Contains("FSprite Logo", again);
 		Assert.Contains("NMLabel \"第" + Saved(host, "currentLevel") + "关\"", again);
 		Assert.Matches("NMLabel \"" + Saved(host, "coinsBalance") + "\" \\(1\\d\\d, 28\\d\\)", again);
+		// the best score, beside its crown, takes turns with the level under the logo
+		Assert.Matches("FSprite Crown [^\n]*\nFLabel \"" + Saved(host, "scoreRecord").ToString("#,##0") + "\"", again);
 		foreach (string tab in new[] { "Button_Speed", "Button_Power", "Button_Coins", "Button_Offline" })
 			Assert.Contains("FSprite " + tab, again);
 		Assert.DoesNotContain("[exception]", first + again);
