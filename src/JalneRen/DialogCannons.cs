@@ -123,6 +123,7 @@ namespace JalneRen
                                 CannonData.instance.Save();
 
                                 _buttonUnlock.UpdateLabels();
+                                _labelUnlocked.text = string.Format("{0}/{1}", CannonData.instance.CountUnlockedCannons(), CannonData.instance.GetCannonCount());
                                 _scrollList.MoveToSpacer(cannonView);
                                 _unlocking = true;
                                 _unlockProgress = 0f;
@@ -306,7 +307,7 @@ namespace JalneRen
             }
 
             _unlockProgress += Core.time;
-            if(_progress >= 0.5f)
+            if(_unlockProgress >= 0.5f)
             {
                 if(_scrollList.isMoving == false)
                 {
