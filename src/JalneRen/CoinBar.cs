@@ -111,6 +111,7 @@ namespace JalneRen
 			{
 				_collectCombo = 0;
 			}
+			_lastCoinCollectedTime = Time.timeSinceLevelLoad;
 		}
 
 		void PositionCoinBalance()
