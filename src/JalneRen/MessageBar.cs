@@ -280,6 +280,7 @@ namespace JalneRen
 						if (_progress >= 1)
 						{
 							_spacerMain.y = Futile.screen.height;
+							_progress = 0;
 							_messagePool.PutObject(_message);
 							_message = null;
 							RemoveFromContainer();
