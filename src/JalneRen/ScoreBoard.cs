@@ -256,7 +256,7 @@ namespace JalneRen {
 			this._recordLabelContainer.isVisible = false;
 			this._displayedScore = Stats.instance.scoreGame;
 			this._scoreLabel.isVisible = true;
-			if (Stats.instance.scoreLast <= 99999L) {
+			if (Stats.instance.scoreGame <= 99999L) {
 				this._scoreLabel.text = Stats.instance.scoreGame.ToString("#,##0");
 			} else {
 				this._scoreLabel.text = Stats.instance.scoreGame.ToSimpleK();
@@ -521,7 +521,7 @@ namespace JalneRen {
 			if (this._colorshiftRecordLabel && this._recordLabel != null) {
 				this._colorShiftProgress += Core.time * 5.0f;
 				this._recordLabel.color = Color.Lerp(this._labelColor, ThemeManager.instance.gameOverHightLightColor, Mathf.Sin(this._colorShiftProgress));
-				this._recordLabelContainer.scale = _recordLabelScale + Mathf.Sin(this._colorShiftProgress) * _recordLabelScale * 0.025f;
+				this._recordLabel.scale = _recordLabelScale + Mathf.Sin(this._colorShiftProgress) * _recordLabelScale * 0.025f;
 			}
             if (this._colorshiftLevelLabel && this._levelLabel != null) {
                 this._colorShiftLevelProgress += Core.time * 5.0f;
