@@ -39,6 +39,7 @@ namespace JalneRen {
 
 		public override void HandleRemovedFromStage() {
 			RemoveListenForUpdate();
+			ThemeManager.instance.ThemeSwitched -= UpdateColors;
 			base.HandleRemovedFromStage ();
 		}
 
