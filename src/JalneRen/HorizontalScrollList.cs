@@ -254,7 +254,10 @@ namespace JalneRen
 
 		public void HandleSingleTouchCanceled (FTouch touch)
 		{
-			HandleSingleTouchEnded(touch);
+			if (_scroller.isDragging)
+			{
+				_scroller.EndDrag(touch.position.x);
+			}
 		}
 	}
 }
