@@ -16,6 +16,7 @@ namespace JalneRen
 		NMLabel _labelUnlocked;
 		FSprite _unlockedBadge;
 		FButton _buttonRandom;
+		NMLabel _labelRandom;
 		Selector _themeSelector;
 		float _themeSelectorProgress;
 		ThemeView _selectedThemeView = null;
@@ -64,6 +65,7 @@ namespace JalneRen
 			label.scale = 0.8f;
 			label.color = ThemeManager.instance.dialogTextColor;
 			spacer.AddChild(label);
+			_labelRandom = label;
 
 			_buttonRandom = new FButton("Checkbox_On");
 			_buttonRandom.sprite.color = ThemeManager.instance.dialogTextColor;
@@ -197,6 +199,8 @@ namespace JalneRen
 		{
 			_unlockedBadge.color = ThemeManager.instance.dialogTextColor;
 			_labelUnlocked.color = ThemeManager.instance.dialogTextColor;
+			_labelRandom.color = ThemeManager.instance.dialogTextColor;
+			_buttonRandom.sprite.color = ThemeManager.instance.dialogTextColor;
 
 			_themeSelector.color = ThemeManager.instance.selectionColor;
 
