@@ -272,10 +272,9 @@ public class NMMath
 		// OR - more directly; (x1, y1) = A; (x2, y2) = B; (x3, y3) = C; (x4, y4) = D;
 		
 		if(denominator == 0){
-			// On one line, the segments meet where their ranges overlap
-			return numerator1 == 0 && numerator2 == 0
-				&& Mathf.Max(Mathf.Min(line1xb, line1xe), Mathf.Min(line2xb, line2xe)) <= Mathf.Min(Mathf.Max(line1xb, line1xe), Mathf.Max(line2xb, line2xe))
-				&& Mathf.Max(Mathf.Min(line1yb, line1ye), Mathf.Min(line2yb, line2ye)) <= Mathf.Min(Mathf.Max(line1yb, line1ye), Mathf.Max(line2yb, line2ye));
+			// Parallel segments: the overload with an intersection point tells whether they overlap
+			Vector2 unused = Vector2.zero;
+			return LinesIntersect(line1xb, line1yb, line1xe, line1ye, line2xb, line2yb, line2xe, line2ye, ref unused);
 		}
 		
 		float A = numerator1 / denominator;
