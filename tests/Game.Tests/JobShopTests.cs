@@ -31,7 +31,7 @@ public class JobShopTests
 	{
 		GameHost host = new GameHost();
 		string tabs = "tap 92 -240; wait 0.3; tap -48 -201; wait 0.3; tap 92 -240; wait 0.3; tap 42 -201; wait 0.3; tap 92 -240; wait 0.3; tap -136 -201; wait 0.3; ";
-		host.Run(Play(4));
+		host.Run(Play(5));
 		string output = host.Run("wait 2; down 92 -240; wait 0.5; screen; move 0 200; up; wait 0.3; screen; " + tabs + string.Concat(Enumerable.Repeat("tap 92 -240; wait 0.3; ", 15)) + "screen; quit");
 		JObject stats = Saved(host, "Stats");
 		int bought = (int)stats["bulletFrequencyUpgradesBought"];
@@ -47,8 +47,11 @@ public class JobShopTests
 		long last = long.Parse(prices[prices.Count - 1].Groups[1].Value);
 		Assert.True(last > 3 && last > balance, "the next fire-rate upgrade costs " + last + ", more than the " + balance + " coins left");
 
+		// The offer falls on a random tab (fire rate, power, coins, offline); a paid upgrade first may open a theme dialog.
 		host.Run(Play(30));
-		output = host.Run("wait 3; screen; tap -136 -201; wait 0.3; tap 92 -240; wait 1; tap -48 -201; wait 0.3; tap 92 -240; wait 1; tap 42 -201; wait 0.3; tap 92 -240; wait 1; tap 130 -201; wait 0.3; tap 92 -240; wait 1; quit");
+		int free = (int)Saved(host, "Stats")["currentFreeUpgradeAvailable"];
+		Assert.InRange(free, 1, 4);
+		output = host.Run("wait 3; screen; tap " + new[] { -136, -48, 42, 130 }[free - 1] + " -201; wait 0.3; tap 92 -240; wait 1; quit");
 		Assert.Contains("NMLabel \"免费\"", output);
 		Assert.Contains("[ad] ACT_CMD_VIDEO", output);
 		Assert.Contains("[ad] rewarded video watched", output);
