@@ -86,9 +86,9 @@ public class FDynamicFont : FFont
 		
 		for (int i = 0; i < length; i++)
 		{
-			char charTter = letters[i];
+			char letter = letters[i];
 			
-			if(charTter == '\n')
+			if(letter == '\n')
 			{
 				tempQuads[fromLine] = new FLetterQuadLine();
 				tempQuads[fromLine].letterCount = letterCount;
@@ -127,9 +127,9 @@ public class FDynamicFont : FFont
 		
 		for(int i = 0; i < length; i++)
 		{
-			char charTter = letters[i];
+			char letter = letters[i];
 
-			if(charTter == '\n')
+			if(letter == '\n')
 			{
 				if (letterCount == 0)
             		tempQuads[fromLine].bounds = new Rect(0, 0f, current_y, current_y - lineHeight);
@@ -155,7 +155,7 @@ public class FDynamicFont : FFont
 				CharacterInfo cInfo;
 				// A character the font has no info for takes the metrics and UVs of the space
 				// glyph instead.
-				if (!dynamicFont.GetCharacterInfo(charTter, out cInfo, dynamicFontSize, dynamicFontStyle))
+				if (!dynamicFont.GetCharacterInfo(letter, out cInfo, dynamicFontSize, dynamicFontStyle))
 				{
 					dynamicFont.GetCharacterInfo(' ', out cInfo, dynamicFontSize, dynamicFontStyle);
 				}
