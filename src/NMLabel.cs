@@ -258,18 +258,18 @@ public class NMLabel : FGameObjectNode
 		
 		// Measuring below overwrites textMesh.text, so the caller's text is saved here and
 		// restored before returning.
-		string similarity = this.textMesh.text;
+		string savedText = this.textMesh.text;
 		int nlines = 0;
 		
 		bool embeddedMarkup = false;
 		for(int i=0; i<ca.Length; i++){
 			char c = ca[i];
-			float a = 0;
+			float charWidth = 0;
 			
 			// As measuring character sizes on the TextMesh is slow, we cache the width of
 			// each character once it has been measured.
 			if(dict.ContainsKey(c)){// if size is cached
-				a = (float)dict[c];
+				charWidth = (float)dict[c];
 			}else{// otherwise, size is calculated and then cached
 				
 				this.textMesh.text = String.Empty + c;
@@ -277,10 +277,10 @@ public class NMLabel : FGameObjectNode
 				// glyph's true width, then it is put back.
 				Quaternion saveRotation = this.textMeshRenderer.transform.rotation;
 				this.textMeshRenderer.transform.rotation = Quaternion.identity;
-				a = this.textMeshRenderer.bounds.size.x;
+				charWidth = this.textMeshRenderer.bounds.size.x;
 				this.textMeshRenderer.transform.rotation = saveRotation;
 				
-				dict.Add(c, a);
+				dict.Add(c, charWidth);
 			}
 
 			// space; so we can add the word size and start a new word
@@ -292,7 +292,7 @@ public class NMLabel : FGameObjectNode
 					// The final character is folded into the word here so the last word is placed
 					// before the loop ends.
 					word += c.ToString();
-					wordStack += a;
+					wordStack += charWidth;
 				}
 				
 				// Good to add to the existing line
@@ -334,11 +334,11 @@ public class NMLabel : FGameObjectNode
 			if(embeddedMarkup){
 				// Characters inside a markup tag add no width, so tags such as colour or size do
 				// not trigger wrapping.
-				a = 0;
+				charWidth = 0;
 			}
 
 			// start a new line if we've gone too far (*without* changing word content)
-			if(wordStack + a >= w){
+			if(wordStack + charWidth >= w){
 				// A single word wider than w is broken here. The part so far ends the line, or ends
 				// the text once maxLines is reached, and the current character starts a fresh word
 				// on the new line.
@@ -351,15 +351,15 @@ public class NMLabel : FGameObjectNode
 				nlines++;
 				
 				word = c.ToString();
-				wordStack = a;
+				wordStack = charWidth;
 			}else{// add a new character
 				word += c.ToString();
-				wordStack += a;
+				wordStack += charWidth;
 			}
 		}
 		
 		// reset our real text
-		this.textMesh.text = similarity;
+		this.textMesh.text = savedText;
 		return wrapped;
 	}
 	
