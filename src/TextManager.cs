@@ -47,9 +47,9 @@ public class TextManager
             {
                 AndroidJavaClass cls_Locale = new AndroidJavaClass("java/util/Locale");
                 AndroidJavaObject locale = cls_Locale.CallStatic<AndroidJavaObject>("getDefault");
-                string Language = locale.Call<string>("toString");
+                string localeName = locale.Call<string>("toString");
 
-                if (Language.Equals("pt_PT"))
+                if (localeName.Equals("pt_PT"))
                 {
                     language = "Portuguese_Portugal";
                 }
@@ -66,11 +66,11 @@ public class TextManager
 
     public bool LoadLanguage(string filename)
     {
-        string Ressource = "Languages/" + filename;
-        TextAsset textAsset = (TextAsset)Resources.Load(Ressource, typeof(TextAsset));
+        string resourcePath = "Languages/" + filename;
+        TextAsset textAsset = (TextAsset)Resources.Load(resourcePath, typeof(TextAsset));
         if (textAsset == null)
         {
-            Debug.Log(Ressource + " file not found.");
+            Debug.Log(resourcePath + " file not found.");
             return false;
         }
 
