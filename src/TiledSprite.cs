@@ -68,12 +68,12 @@ public class TiledSprite : FSprite
         {
             // Example: a 32×16 element in a 3×2 grid gives a 96×32 total size. An anchor of 0.5
             // puts the start at (-48, -16), and each tile is again 32×16.
-            float widthTotal = this.element.sourceSize.x * (float)this._tilesX;
-            float heightTotal = this.element.sourceSize.y * (float)this._tilesY;
+            float widthTotal = this.element.sourceSize.x * this._tilesX;
+            float heightTotal = this.element.sourceSize.y * this._tilesY;
             float pivotStartX = -this._anchorX * widthTotal;
             float pivotStartY = -this._anchorY * heightTotal;
-            float tileWidth = widthTotal / (float)this._tilesX;
-            float tileHeight = heightTotal / (float)this._tilesY;
+            float tileWidth = widthTotal / this._tilesX;
+            float tileHeight = heightTotal / this._tilesY;
             for (int j = 0; j < this._tilesY; j++)
             {
                 for (int i = 0; i < this._tilesX; i++)
@@ -86,14 +86,14 @@ public class TiledSprite : FSprite
                     int topRight = tileIndex * 4 + 1;
                     int bottomRight = tileIndex * 4 + 2;
                     int bottomLeft = tileIndex * 4 + 3;
-                    this._gridVertices[topLeft].x = pivotStartX + tileWidth * (float)i;
-                    this._gridVertices[topLeft].y = pivotStartY + tileHeight * (float)j + tileHeight;
-                    this._gridVertices[topRight].x = pivotStartX + tileWidth * (float)i + tileWidth;
-                    this._gridVertices[topRight].y = pivotStartY + tileHeight * (float)j + tileHeight;
-                    this._gridVertices[bottomRight].x = pivotStartX + tileWidth * (float)i + tileWidth;
-                    this._gridVertices[bottomRight].y = pivotStartY + tileHeight * (float)j;
-                    this._gridVertices[bottomLeft].x = pivotStartX + tileWidth * (float)i;
-                    this._gridVertices[bottomLeft].y = pivotStartY + tileHeight * (float)j;
+                    this._gridVertices[topLeft].x = pivotStartX + tileWidth * i;
+                    this._gridVertices[topLeft].y = pivotStartY + tileHeight * j + tileHeight;
+                    this._gridVertices[topRight].x = pivotStartX + tileWidth * i + tileWidth;
+                    this._gridVertices[topRight].y = pivotStartY + tileHeight * j + tileHeight;
+                    this._gridVertices[bottomRight].x = pivotStartX + tileWidth * i + tileWidth;
+                    this._gridVertices[bottomRight].y = pivotStartY + tileHeight * j;
+                    this._gridVertices[bottomLeft].x = pivotStartX + tileWidth * i;
+                    this._gridVertices[bottomLeft].y = pivotStartY + tileHeight * j;
                 }
             }
         }
@@ -111,17 +111,17 @@ public class TiledSprite : FSprite
         this._isMeshDirty = false;
         // This value is a vertex offset, not a facet count, because each quad uses 4 vertices; a
         // first facet index of 10 starts at vertex 40.
-        int numFacets = this._firstFacetIndex * 4;
+        int firstVertexIndex = this._firstFacetIndex * 4;
         Color[] colors = this._renderLayer.colors;
         for (int j = 0; j < this._tilesY; j++)
         {
             for (int i = 0; i < this._tilesX; i++)
             {
                 int tileIndex = j * this._tilesX + i;
-                int topLeft = numFacets + tileIndex * 4;
-                int topRight = numFacets + tileIndex * 4 + 1;
-                int bottomRight = numFacets + tileIndex * 4 + 2;
-                int bottomLeft = numFacets + tileIndex * 4 + 3;
+                int topLeft = firstVertexIndex + tileIndex * 4;
+                int topRight = firstVertexIndex + tileIndex * 4 + 1;
+                int bottomRight = firstVertexIndex + tileIndex * 4 + 2;
+                int bottomLeft = firstVertexIndex + tileIndex * 4 + 3;
                 // All tiles share one color, so tinting or fading affects the whole grid evenly.
                 colors[topLeft] = this._alphaColor;
                 colors[topRight] = this._alphaColor;
@@ -135,16 +135,16 @@ public class TiledSprite : FSprite
             for (int l = 0; l < this._tilesX; l++)
             {
                 int tileIndex = k * this._tilesX + l;
-                int topLeft = numFacets + tileIndex * 4;
-                int topRight = numFacets + tileIndex * 4 + 1;
-                int bottomRight = numFacets + tileIndex * 4 + 2;
-                int bottomLeft = numFacets + tileIndex * 4 + 3;
+                int topLeft = firstVertexIndex + tileIndex * 4;
+                int topRight = firstVertexIndex + tileIndex * 4 + 1;
+                int bottomRight = firstVertexIndex + tileIndex * 4 + 2;
+                int bottomLeft = firstVertexIndex + tileIndex * 4 + 3;
                 // Subtracting the offset maps the layer slot back to the local grid index. The
                 // concatenated matrix then places each corner in layer space with z set to 0.
-                this._concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[topLeft], this._gridVertices[topLeft - numFacets], 0f);
-                this._concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[topRight], this._gridVertices[topRight - numFacets], 0f);
-                this._concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[bottomRight], this._gridVertices[bottomRight - numFacets], 0f);
-                this._concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[bottomLeft], this._gridVertices[bottomLeft - numFacets], 0f);
+                this._concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[topLeft], this._gridVertices[topLeft - firstVertexIndex], 0f);
+                this._concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[topRight], this._gridVertices[topRight - firstVertexIndex], 0f);
+                this._concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[bottomRight], this._gridVertices[bottomRight - firstVertexIndex], 0f);
+                this._concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[bottomLeft], this._gridVertices[bottomLeft - firstVertexIndex], 0f);
             }
         }
         Vector2[] uVs = this._renderLayer.uvs;
@@ -153,10 +153,10 @@ public class TiledSprite : FSprite
             for (int n = 0; n < this._tilesX; n++)
             {
                 int tileIndex = m * this._tilesX + n;
-                int topLeft = numFacets + tileIndex * 4;
-                int topRight = numFacets + tileIndex * 4 + 1;
-                int bottomRight = numFacets + tileIndex * 4 + 2;
-                int bottomLeft = numFacets + tileIndex * 4 + 3;
+                int topLeft = firstVertexIndex + tileIndex * 4;
+                int topRight = firstVertexIndex + tileIndex * 4 + 1;
+                int bottomRight = firstVertexIndex + tileIndex * 4 + 2;
+                int bottomLeft = firstVertexIndex + tileIndex * 4 + 3;
                 // Every tile gets the element's full UV rectangle, so the whole image repeats in
                 // each cell instead of stretching across the grid.
                 uVs[topLeft] = this._element.uvTopLeft;
