@@ -95,8 +95,8 @@ public class AdsManagerInfo : MonoBehaviour
             if (json.ContainsKey("status"))
             {
                 string status = (string)json["status"];
-                int statu = Convert.ToInt32(status);
-                if (statu == 1)
+                int statusCode = Convert.ToInt32(status);
+                if (statusCode == 1)
                 {
                     // Only status 1 touches the flags; any other status leaves every Const value
                     // as it was.
