@@ -528,10 +528,10 @@ namespace JalneRen
 				}
 				else
 				{
-					ThemeEffect thisEffect = new ThemeEffect();
-					thisEffect.Init(_particleSystem);
-					_themeEffects[themeInfo.themeId] = thisEffect;
-					_currentThemeEffect = thisEffect;
+					ThemeEffect defaultEffect = new ThemeEffect();
+					defaultEffect.Init(_particleSystem);
+					_themeEffects[themeInfo.themeId] = defaultEffect;
+					_currentThemeEffect = defaultEffect;
 				}
 			}
 
@@ -576,8 +576,8 @@ namespace JalneRen
 			
 			y = -Core.gameHalfHeight + Core.playAreaHalfHeight + (120 + Core.safeAreaBottom) * Core.gameScaleInv;
 			
-			float neededHeight2 = Core.gameHalfHeight - Core.baseY - y;
-			Core.verticalScale = neededHeight2 / Core.playAreaHeight;
+			float availableHeight = Core.gameHalfHeight - Core.baseY - y;
+			Core.verticalScale = availableHeight / Core.playAreaHeight;
 			Core.verticalScale = Mathf.Min(Core.verticalScale, 1.0f);
 
 			_playingY = y;
@@ -590,19 +590,19 @@ namespace JalneRen
 			_stateMachine = new StateMachine((int)GameStates.MAX, (int)EventTypes.MAX);
 			_stateMachine.state = (int)GameStates.Idle;
 			
-			_stateMachine.AddEventHandler((int)EventTypes.Continue, (int)GameStates.Idle, Action0);
-			_stateMachine.AddEventHandler((int)EventTypes.Touch, (int)GameStates.Payout, Action1);
-			_stateMachine.AddEventHandler((int)EventTypes.CannonDestroyed, (int)GameStates.Playing, Action2);
-			_stateMachine.AddEventHandler((int)EventTypes.Continue, (int)GameStates.FadingOut, Action3);
-			_stateMachine.AddEventHandler((int)EventTypes.Touch, (int)GameStates.FadingOut, Action3);
-			_stateMachine.AddEventHandler((int)EventTypes.Continue, (int)GameStates.FadingIn, Action4);
-			_stateMachine.AddEventHandler((int)EventTypes.SecondChanceRequested, (int)GameStates.WaitForSecondChance, Action5);
-			_stateMachine.AddEventHandler((int)EventTypes.SecondChanceDeclined, (int)GameStates.WaitForSecondChance, Action6);
-			_stateMachine.AddEventHandler((int)EventTypes.SecondChanceFailed, (int)GameStates.WaitForSecondChance, Action7);
-			_stateMachine.AddEventHandler((int)EventTypes.SecondChanceSuccessfull, (int)GameStates.WaitForSecondChance, Action8);
-			_stateMachine.AddEventHandler((int)EventTypes.Touch, (int)GameStates.FirstTouch, Action9);
-			_stateMachine.AddEventHandler((int)EventTypes.Pause, (int)GameStates.Playing, Action10);
-			_stateMachine.AddEventHandler((int)EventTypes.Continue, (int)GameStates.Paused, Action11);
+			_stateMachine.AddEventHandler((int)EventTypes.Continue, (int)GameStates.Idle, StartPayout);
+			_stateMachine.AddEventHandler((int)EventTypes.Touch, (int)GameStates.Payout, StartPlaying);
+			_stateMachine.AddEventHandler((int)EventTypes.CannonDestroyed, (int)GameStates.Playing, HandleCannonDestroyed);
+			_stateMachine.AddEventHandler((int)EventTypes.Continue, (int)GameStates.FadingOut, StartFadingIn);
+			_stateMachine.AddEventHandler((int)EventTypes.Touch, (int)GameStates.FadingOut, StartFadingIn);
+			_stateMachine.AddEventHandler((int)EventTypes.Continue, (int)GameStates.FadingIn, FinishFadingIn);
+			_stateMachine.AddEventHandler((int)EventTypes.SecondChanceRequested, (int)GameStates.WaitForSecondChance, HandleSecondChanceRequested);
+			_stateMachine.AddEventHandler((int)EventTypes.SecondChanceDeclined, (int)GameStates.WaitForSecondChance, HandleSecondChanceDeclined);
+			_stateMachine.AddEventHandler((int)EventTypes.SecondChanceFailed, (int)GameStates.WaitForSecondChance, HandleSecondChanceFailed);
+			_stateMachine.AddEventHandler((int)EventTypes.SecondChanceSuccessfull, (int)GameStates.WaitForSecondChance, HandleSecondChanceSuccessful);
+			_stateMachine.AddEventHandler((int)EventTypes.Touch, (int)GameStates.FirstTouch, HandleFirstTouch);
+			_stateMachine.AddEventHandler((int)EventTypes.Pause, (int)GameStates.Playing, PauseGame);
+			_stateMachine.AddEventHandler((int)EventTypes.Continue, (int)GameStates.Paused, ResumeGame);
 		}
 
 		private void SetState(int newState)
@@ -727,13 +727,13 @@ namespace JalneRen
 		
 		// Handle Event and State Changes.
 
-		private void Action0()
+		private void StartPayout()
 		{
 			DoOfflinePayoutCheck();
 			SetState((int)GameStates.Payout);
 		}
 
-		private void Action1()
+		private void StartPlaying()
 		{
 			Menu.instance.Close(false);
 			ShowPauseButton();
@@ -760,7 +760,7 @@ namespace JalneRen
 			SetState((int)GameStates.Playing);
 		}
 
-		private void Action2()
+		private void HandleCannonDestroyed()
 		{
 			if (Core.gameMode == GameModes.Levels && _levelResult == LevelResult.Won)
 			{
@@ -797,7 +797,7 @@ namespace JalneRen
 			}
 		}
 
-		private void Action3()
+		private void StartFadingIn()
 		{
 			if (_progress >= 1.0f)
 			{
@@ -819,7 +819,7 @@ namespace JalneRen
 			}
 		}
 
-		private void Action4()
+		private void FinishFadingIn()
 		{
 			_cover.RemoveFromContainer();
 
@@ -856,7 +856,7 @@ namespace JalneRen
 			}
 		}
 
-		private void Action5()
+		private void HandleSecondChanceRequested()
 		{
 			switch (SecondChance.instance.secondChanceResult)
 			{
@@ -881,7 +881,7 @@ namespace JalneRen
 			}
 		}
 
-		private void Action6()
+		private void HandleSecondChanceDeclined()
 		{
 			GameOver();
 		}
@@ -892,18 +892,18 @@ namespace JalneRen
 			_stateMachine.HandleEvent((int)EventTypes.SecondChanceSuccessfull);
 		}
 
-		private void Action7()
+		private void HandleSecondChanceFailed()
 		{
 			GameOver();
 		}
 		
-		private void Action8()
+		private void HandleSecondChanceSuccessful()
 		{
 			Core.secondChanceUsed = true;
 			GiveSecondChance();
 		}
 
-		private void Action9()
+		private void HandleFirstTouch()
 		{
 			if (_tutorial != null)
 			{
@@ -917,7 +917,7 @@ namespace JalneRen
 			SetState((int)GameStates.Playing);
 		}
 		
-		private void Action10()
+		private void PauseGame()
 		{
 			if (_cover == null)
 			{
@@ -970,7 +970,7 @@ namespace JalneRen
 			SetState((int)GameStates.Paused);
 		}
 		
-		private void Action11()
+		private void ResumeGame()
 		{
 			Debug.Log("state: GameStates.Playing");
 			
@@ -1355,7 +1355,7 @@ namespace JalneRen
 				_powerUpContainer = new PowerUpContainer();
 			}
 
-			var nrOfBullets = (int)(Stats.instance.bulletsPerSecond / 2);
+			var nrOfBullets = Stats.instance.bulletsPerSecond / 2;
 			nrOfBullets = Math.Max(5, nrOfBullets);
 			_powerUpLayer.AddChild(_powerUpContainer);
 			_powerUpContainer.Reset(nrOfBullets);
@@ -1723,7 +1723,7 @@ namespace JalneRen
 			}
 
 			// Limit max value of the super power-up balls - dont want one-upgrade players to get a super strong balls.
-			value = (int)Mathf.Min(value, Core.maxBallValue * 2);
+			value = Mathf.Min(value, Core.maxBallValue * 2);
 
 			if (_playTimeInLevel <= 1)
 			{
@@ -1887,8 +1887,8 @@ namespace JalneRen
 
 					SoundPlayer.instance.PlaySound("Ball_Hit");
 					Vector2 vector = new Vector2(bullet.x - _powerUpContainer.x, bullet.y  - _powerUpContainer.y);
-					ParticleEmitter peAddParticleEmitter = _particleSystem.AddParticleEmitter("Blank2", _particleLayer);
-					Effects.initEmitter_Bullet_Hit(peAddParticleEmitter, bullet.GetPosition(), 15.0f, 0.5f, RXColor.GetColorFromHex(0x5D5DFF), -RXUtils.GetAngle(vector));
+					ParticleEmitter hitEmitter = _particleSystem.AddParticleEmitter("Blank2", _particleLayer);
+					Effects.initEmitter_Bullet_Hit(hitEmitter, bullet.GetPosition(), 15.0f, 0.5f, RXColor.GetColorFromHex(0x5D5DFF), -RXUtils.GetAngle(vector));
 
 					_powerUpContainer.Hit(1);
 					Shake(0.25f, 2.0f);
@@ -1920,8 +1920,8 @@ namespace JalneRen
 
 					SoundPlayer.instance.PlaySound("Ball_Hit");
 					Vector2 vector = new Vector2(bullet.x - boss.x, bullet.y  - boss.y);
-					ParticleEmitter peAddParticleEmitter = _particleSystem.AddParticleEmitter("Blank2", _particleLayer);
-					Effects.initEmitter_Bullet_Hit(peAddParticleEmitter, bullet.GetPosition(), 15.0f, 0.5f, boss.color, -RXUtils.GetAngle(vector));
+					ParticleEmitter hitEmitter = _particleSystem.AddParticleEmitter("Blank2", _particleLayer);
+					Effects.initEmitter_Bullet_Hit(hitEmitter, bullet.GetPosition(), 15.0f, 0.5f, boss.color, -RXUtils.GetAngle(vector));
 
 					if (boss.isMainBoss)
 					{
@@ -1981,8 +1981,8 @@ namespace JalneRen
 
 						SoundPlayer.instance.PlaySound("Ball_Hit");
 						Vector2 vector = new Vector2(bullet.x - ball.x, bullet.y  - ball.y);
-						ParticleEmitter peAddParticleEmitter = _particleSystem.AddParticleEmitter("Blank2", _particleLayer);
-						Effects.initEmitter_Bullet_Hit(peAddParticleEmitter, bullet.GetPosition(), 15.0f, 0.5f, ball.color, -RXUtils.GetAngle(vector));
+						ParticleEmitter hitEmitter = _particleSystem.AddParticleEmitter("Blank2", _particleLayer);
+						Effects.initEmitter_Bullet_Hit(hitEmitter, bullet.GetPosition(), 15.0f, 0.5f, ball.color, -RXUtils.GetAngle(vector));
 						int explodeValue = ball.Hit(bullet.power);
 
 						Stats.instance.scoreGame += explodeValue;
@@ -2079,13 +2079,13 @@ namespace JalneRen
 				return false;
 			}
 			
-			Vector2 cannonTopRight = new Vector2(_cannon.x - _cannon.width * 0.5f, _cannon.y + _cannon.height * 0.5f);
-			Vector2 cannonTopLeft = new Vector2(_cannon.x + _cannon.width * 0.5f, _cannon.y + _cannon.height * 0.5f);
+			Vector2 cannonTopLeft = new Vector2(_cannon.x - _cannon.width * 0.5f, _cannon.y + _cannon.height * 0.5f);
+			Vector2 cannonTopRight = new Vector2(_cannon.x + _cannon.width * 0.5f, _cannon.y + _cannon.height * 0.5f);
 
 			foreach (Ball ball in _balls.objects)
 			{
-				if (NMMath.PointIsInsideCircle(cannonTopRight, ball.x, ball.y, ball.radius)
-				    || NMMath.PointIsInsideCircle(cannonTopLeft, ball.x, ball.y, ball.radius))
+				if (NMMath.PointIsInsideCircle(cannonTopLeft, ball.x, ball.y, ball.radius)
+				    || NMMath.PointIsInsideCircle(cannonTopRight, ball.x, ball.y, ball.radius))
 				{
 					ball.Blink();
 					_cannon.Blink();
@@ -2097,8 +2097,8 @@ namespace JalneRen
 
 			foreach (Boss boss in _bosses)
 			{
-				if (NMMath.PointIsInsideCircle(cannonTopRight, boss.x, boss.y, boss.radius)
-				    || NMMath.PointIsInsideCircle(cannonTopLeft, boss.x, boss.y, boss.radius))
+				if (NMMath.PointIsInsideCircle(cannonTopLeft, boss.x, boss.y, boss.radius)
+				    || NMMath.PointIsInsideCircle(cannonTopRight, boss.x, boss.y, boss.radius))
 				{
 					boss.Blink();
 					_cannon.Blink();
@@ -2338,9 +2338,9 @@ namespace JalneRen
 			
 			for (int i = 0; i < 20; i++)
 			{
-				float posX = NMRandom.Range(-50, 50) + speedX;
-				float posY = NMRandom.Range(-25, 0);
-				_confettiBack.AddConfetti(x, y, posX, posY, square, _confettiColors.Next(), 0.5f);
+				float vx = NMRandom.Range(-50, 50) + speedX;
+				float vy = NMRandom.Range(-25, 0);
+				_confettiBack.AddConfetti(x, y, vx, vy, square, _confettiColors.Next(), 0.5f);
 			}
 		}
 
@@ -2652,13 +2652,13 @@ namespace JalneRen
 				break;
 			case (int)GameStates.FadingIn:
 			{
-				float progress = _progress;
+				float previousProgress = _progress;
 
 				_progress += Core.time * 2.0f;
 				
 				_cover.alpha = NMMath.Lerp(0.0f, 1.0f, NMMath.C_curve(_progress)); 
 				
-				if (progress < 0.5f && _progress >= 0.5f)
+				if (previousProgress < 0.5f && _progress >= 0.5f)
 				{
 					_particleSystem.Flush();
 
