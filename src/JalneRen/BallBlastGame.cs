@@ -1472,8 +1472,8 @@ namespace JalneRen
 		
 		public void SpawnPowerUpCoins(float xPos, float yPos, float multiplier = 1.0f)
 		{
-			long sum = Stats.instance.CalcCurrentBulletFrequencePrice()
-				+ Stats.instance.CalcCurrentBulletPowerePrice()
+			long sum = Stats.instance.CalcCurrentBulletFrequencyPrice()
+				+ Stats.instance.CalcCurrentBulletPowerPrice()
 					+ Stats.instance.CalcCurrentCoinUpgradePrice()
 					+ Stats.instance.CalcCurrentOfflineUpgradePrice();
 
@@ -2588,7 +2588,7 @@ namespace JalneRen
 					if (_fireTimer <= 0.0f)
 					{
 						SpawnBullets();
-						_fireTimer = Core.fireSpeed;
+						_fireTimer = Core.fireInterval;
 					}
 				}
 				

@@ -163,12 +163,12 @@ namespace JalneRen
             switch (this._mode)
             {
                 case ButtonUpgradeModes.Bullet_Frequency:
-                    price = Stats.instance.CalcCurrentBulletFrequencePrice();
+                    price = Stats.instance.CalcCurrentBulletFrequencyPrice();
                     isMax = (Stats.instance.bulletFrequencyUpgradesBought >= Core.maxBulletFrequencyUpgrades);
                     break;
 
                 case ButtonUpgradeModes.Bullet_Power:
-                    price = Stats.instance.CalcCurrentBulletPowerePrice();
+                    price = Stats.instance.CalcCurrentBulletPowerPrice();
                     isMax = (Stats.instance.bulletPowerUpgradesBought >= 190);
                     break;
 

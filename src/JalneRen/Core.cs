@@ -101,7 +101,7 @@ namespace JalneRen{
 		public static FContainer effectsLayerBack;
 		public static FContainer effectsLayerFront;
 
-		public static float fireSpeed;
+		public static float fireInterval;
 
 		// Firing values
 		public static float bulletsPerSecond;
@@ -120,8 +120,8 @@ namespace JalneRen{
 
 		public static void UpdateFireStatsEasy() {
 			bulletsPerSecond = initialFireFrequency + Stats.instance.bulletFrequencyUpgradesBought;
-			fireSpeed = 1f / bulletsPerSecond;
-			fireSpeed = Mathf.Max(fireSpeed, 0.05f);
+			fireInterval = 1f / bulletsPerSecond;
+			fireInterval = Mathf.Max(fireInterval, 0.05f);
 			firePower = initialFirePower + Stats.instance.bulletPowerUpgradesBought * additionalFirePowerPerUpgrade;
 			coinSpeed = initialCoinSpeed + Stats.instance.coinUpgradesBought * additionalCoinSpeedPerUpgrade;
 			offlineSpeed = initialOfflineCoinsPerHour + Stats.instance.offlineUpgradesBought * additionalOfflineCoinsPerUpgrade;
@@ -132,8 +132,8 @@ namespace JalneRen{
 
 		public static void UpdateFireStatsNormal() {
 			bulletsPerSecond = initialFireFrequency + Stats.instance.bulletFrequencyUpgradesBought;
-			fireSpeed = 1f / bulletsPerSecond;
-			fireSpeed = Mathf.Max(fireSpeed, 0.05f);
+			fireInterval = 1f / bulletsPerSecond;
+			fireInterval = Mathf.Max(fireInterval, 0.05f);
 			firePower = initialFirePower + Stats.instance.bulletPowerUpgradesBought * additionalFirePowerPerUpgrade;
 			coinSpeed = initialCoinSpeed + Stats.instance.coinUpgradesBought * additionalCoinSpeedPerUpgrade;
 			offlineSpeed = initialOfflineCoinsPerHour + Stats.instance.offlineUpgradesBought * additionalOfflineCoinsPerUpgrade;
@@ -144,8 +144,8 @@ namespace JalneRen{
 
 		public static void UpdateFireStatsLevels() {
 			bulletsPerSecond = initialFireFrequency + Stats.instance.bulletFrequencyUpgradesBought;
-			fireSpeed = 1f / bulletsPerSecond;
-			fireSpeed = Mathf.Max(fireSpeed, 0.05f);
+			fireInterval = 1f / bulletsPerSecond;
+			fireInterval = Mathf.Max(fireInterval, 0.05f);
 			firePower = initialFirePower + Stats.instance.bulletPowerUpgradesBought * additionalFirePowerPerUpgrade;
 			coinSpeed = initialCoinSpeed + Stats.instance.coinUpgradesBought * additionalCoinSpeedPerUpgrade;
 			offlineSpeed = initialOfflineCoinsPerHour + Stats.instance.offlineUpgradesBought * additionalOfflineCoinsPerUpgrade;

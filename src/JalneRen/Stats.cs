@@ -104,7 +104,7 @@ namespace JalneRen
 
 		public int bulletsPerSecond
 		{
-			get { return instance.bulletFrequencyUpgradesBought + 3; }
+			get { return instance.bulletFrequencyUpgradesBought + Core.initialFireFrequency; }
 		}
 
 		public int currentLevel = 1;
@@ -453,7 +453,7 @@ namespace JalneRen
 			}
 		}
 
-		public long CalcCurrentBulletFrequencePrice()
+		public long CalcCurrentBulletFrequencyPrice()
 		{
 			// An upgrade currently offered as free costs 0, and the curve is skipped.
 			if (currentFreeUpgradeAvailable == (int) FreeUpgrade.BULLET_FREQUENCY) return 0;
@@ -461,7 +461,7 @@ namespace JalneRen
 			return CalcPrice(startPrice, multiplierStart, multiplierEnd, multiplierDecl, bulletFrequencyUpgradesBought);
 		}
 
-		public long CalcCurrentBulletPowerePrice()
+		public long CalcCurrentBulletPowerPrice()
 		{
 			if (currentFreeUpgradeAvailable == (int) FreeUpgrade.BULLET_POWER) return 0;
 

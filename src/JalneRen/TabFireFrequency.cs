@@ -34,7 +34,7 @@ namespace JalneRen
 
         public override long GetPriceForUpgrade()
         {
-            return Stats.instance.CalcCurrentBulletFrequencePrice();
+            return Stats.instance.CalcCurrentBulletFrequencyPrice();
         }
 
         public override void UpgradeBought()

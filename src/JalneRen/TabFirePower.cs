@@ -34,7 +34,7 @@ namespace JalneRen
 
         public override long GetPriceForUpgrade()
         {
-            return Stats.instance.CalcCurrentBulletPowerePrice();
+            return Stats.instance.CalcCurrentBulletPowerPrice();
         }
 
         public override void UpgradeBought()
