@@ -37,10 +37,6 @@ namespace JalneRen
 			AddHeader(TextManager.GetInstance().GetText("SKINS"));
 			AddDummy(10.0f, _headerSpacer);
 
-			FSpacer spacer1;
-			spacer1 = new FSpacer(FSpacerType.Vertical);
-			spacer1.spacing = Defines.GUI_SPACING * 2.0f;
-
 			FSpacer spacer;
 			spacer = new FSpacer(FSpacerType.Horizontal);
 			spacer.spacing = Defines.GUI_SPACING;

@@ -116,8 +116,8 @@ namespace JalneRen
 
 			if (_header.width*0.5f > _buttonClose.x - _buttonClose.sprite.width*0.6f)
 			{
-				float sx = (_buttonClose.x - _buttonClose.sprite.width*0.6f) * 2;
-				_header.scale = sx / _header.width;
+				float maxHeaderWidth = (_buttonClose.x - _buttonClose.sprite.width*0.6f) * 2;
+				_header.scale = maxHeaderWidth / _header.width;
 			}
 		}
 
@@ -127,8 +127,8 @@ namespace JalneRen
 
 		private void AddRow(FSpacer spacer, params ThemeInfo[] themeInfos)
 		{
-			FSpacer mySpacer = new FSpacer(FSpacerType.Horizontal);
-			mySpacer.spacing = Defines.GUI_SPACING;
+			FSpacer rowSpacer = new FSpacer(FSpacerType.Horizontal);
+			rowSpacer.spacing = Defines.GUI_SPACING;
 
 			for (int i = 0; i < themeInfos.Length; i++)
 			{
@@ -139,7 +139,7 @@ namespace JalneRen
 				}
 
 				ThemeView tv = new ThemeView(themeId, true);
-				mySpacer.AddChild(tv);
+				rowSpacer.AddChild(tv);
 				_themeViews.Add(tv);
 				if (themeId == "DUMMY")
 				{
@@ -154,8 +154,8 @@ namespace JalneRen
 				}
 			}
 
-			spacer.AddChild(mySpacer);
-			mySpacer.UpdatePositions();
+			spacer.AddChild(rowSpacer);
+			rowSpacer.UpdatePositions();
 		}
 
 		/////////////////////////////////////////////////////////////////////////////////////

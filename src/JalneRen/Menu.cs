@@ -226,7 +226,7 @@ namespace JalneRen
 			_tabManager.AddTab(_tabCoins);
 			_tabManager.AddTab(_tabOffline);
 
-			SetLogoColor(RXColor.GetColorFromHex(0xFF5A00));
+			SetStatsColor(RXColor.GetColorFromHex(0xFF5A00));
 
 			_tabFireFrequency.MoveToFront();
 
@@ -386,7 +386,7 @@ namespace JalneRen
 			_labelsAreDirty = true;
 		}
 
-		public void SetLogoColor(Color col)
+		public void SetStatsColor(Color col)
 		{
 			_recordBadge.color = col;
 			_recordLabel.color = col;

@@ -251,9 +251,9 @@ namespace JalneRen
 
                             if (_progress > 0.5f && _progress < 1f)
                             {
-                                float langueProgress = (_progress - 0.5f) * 2f;
+                                float percentageProgress = (_progress - 0.5f) * 2f;
 
-                                float percentage = NMMath.Lerp(_message.startPercentage, _message.endPercentage, langueProgress);
+                                float percentage = NMMath.Lerp(_message.startPercentage, _message.endPercentage, percentageProgress);
 
                                 _labelText.text = string.Format(_message.text, percentage.ToString("N1"));
                             }

@@ -23,10 +23,10 @@ namespace JalneRen
         private float _buttonLeftX;
         private float _buttonRightX;
 
-        private float _labelSkipDelay;
+        private float _skipButtonDelay;
 
-        private float _labelProgress;
-        private float _labelProgressDest;
+        private float _skipButtonProgress;
+        private float _skipButtonProgressDest;
 
         private SecondChanceStates _secondChanceState;
         private float _progress;
@@ -295,10 +295,10 @@ namespace JalneRen
             _buttonNoThanks.scale = 0;
             _buttonSkip.scale = 0;
 
-            _labelProgress = 0f;
-            _labelProgressDest = 1f;
+            _skipButtonProgress = 0f;
+            _skipButtonProgressDest = 1f;
 
-            _labelSkipDelay = 1.5f;
+            _skipButtonDelay = 1.5f;
 
             if (_secondChanceButton.isVisible == true)
             {
@@ -343,9 +343,9 @@ namespace JalneRen
 
             Go.to(_buttonNoThanks, 0.3f, new TweenConfig().floatProp("scale", 0, false).setEaseType(EaseType.BackIn));
 
-            _labelSkipDelay = 0;
+            _skipButtonDelay = 0;
 
-            _labelProgressDest = 0f;
+            _skipButtonProgressDest = 0f;
 
             _secondChanceState = SecondChanceStates.Closing;
             _progress = 0;
@@ -425,16 +425,16 @@ namespace JalneRen
             }
 
             //Section for skip skip button
-            if (_labelSkipDelay > 0)
+            if (_skipButtonDelay > 0)
             {
-                _labelSkipDelay -= Core.time;
+                _skipButtonDelay -= Core.time;
             }
             else
             {
-                if (_labelProgress != _labelProgressDest)
+                if (_skipButtonProgress != _skipButtonProgressDest)
                 {
-                    _labelProgress = NMMath.Merge(_labelProgress, _labelProgressDest, 8.0f * Core.time);
-                    _buttonSkip.scale = NMMath.EaseOutBack(_labelProgress);
+                    _skipButtonProgress = NMMath.Merge(_skipButtonProgress, _skipButtonProgressDest, 8.0f * Core.time);
+                    _buttonSkip.scale = NMMath.EaseOutBack(_skipButtonProgress);
                 }
             }
 

@@ -246,7 +246,7 @@ namespace JalneRen
 
         public virtual void TabOpened()
         {
-            Menu.instance.SetLogoColor(_tab.color);
+            Menu.instance.SetStatsColor(_tab.color);
         }
 
         public virtual void TabClosed()
