@@ -46,7 +46,7 @@ namespace JalneRen
                 }
                 catch (Exception e)
                 {
-                    Debug.Log(string.Empty + e);
+                    Debug.Log(e);
                     Reset();
                 }
             }

@@ -44,7 +44,7 @@ namespace JalneRen
 			_coin.scale = 0.5f;
 			_base.AddChild(_coin);
 
-			_labelCoins = new NMLabel(Assets.font, StringExtensions.ToSimpleK(Stats.instance.coinsBalance), Defines.textFontSizeSmall, -1, -1);
+			_labelCoins = new NMLabel(Assets.font, Stats.instance.coinsBalance.ToSimpleK(), Defines.textFontSizeSmall, -1, -1);
 			_labelCoins.shouldDestroyOnRemoveFromStage = false;
 			_labelCoins.y = 1f;
 
@@ -100,7 +100,7 @@ namespace JalneRen
 			Stats.instance.coinsCollectedGame += coin.coinValue;
 			Stats.instance.coinsCollectedTotal += coin.coinValue;
 			CoinDummy coinDummy = _coinDummies.GetObject();
-			Vector2 posOther = (Vector2)coin.container.LocalToOther(coin.GetPosition(), stage);
+			Vector2 posOther = coin.container.LocalToOther(coin.GetPosition(), stage);
 			coinDummy.Reset(posOther.x, posOther.y, 0f, coin.coinValue);
 			BallBlastMain.stageGui.AddChild(coinDummy);
 			if (Time.timeSinceLevelLoad - _lastCoinCollectedTime < 2)
@@ -163,7 +163,7 @@ namespace JalneRen
 			{
 				if (_displayedCoinBalance < Stats.instance.coinsBalance - 100)
 				{
-					_displayedCoinBalance += (long)((float)Mathf.Abs(Stats.instance.coinsBalance - _displayedCoinBalance) * 0.05f);
+					_displayedCoinBalance += (long)(Mathf.Abs(Stats.instance.coinsBalance - _displayedCoinBalance) * 0.05f);
 				}
 				else if (_displayedCoinBalance < Stats.instance.coinsBalance - 5)
 				{
@@ -181,7 +181,7 @@ namespace JalneRen
 			{
 				if (_displayedCoinBalance > Stats.instance.coinsBalance + 100)
 				{
-					_displayedCoinBalance -= (long)((float)Mathf.Abs(Stats.instance.coinsBalance - _displayedCoinBalance) * 0.05f);
+					_displayedCoinBalance -= (long)(Mathf.Abs(Stats.instance.coinsBalance - _displayedCoinBalance) * 0.05f);
 				}
 				else if (_displayedCoinBalance > Stats.instance.coinsBalance + 5)
 				{
@@ -232,9 +232,8 @@ namespace JalneRen
 				AddChild(_base);
 			}
 
-			Vector2 pos = new Vector2(_coinX + _coin.x, _coinY + _coin.y);
-			Core.coinCollectX = pos.x;
-			Core.coinCollectY = pos.y;
+			Core.coinCollectX = _coinX + _coin.x;
+			Core.coinCollectY = _coinY + _coin.y;
 		}
 	}
 }

@@ -38,7 +38,7 @@ namespace JalneRen
                 float.MaxValue);
         }
 
-        protected void AddHeaderbackground()
+        protected void AddHeaderBackground()
         {
             _headerBackground = new FSliceSprite("Empty", _headerSpacer.width*_headerSpacer.scale + Defines.GUI_SPACING * 6f, _header.height + Defines.GUI_SPACING * 4f, 0f, 20f, 0f, 20f);
             _headerBackground.x = _headerSpacer.x;
@@ -98,10 +98,9 @@ namespace JalneRen
 
         protected NMButton CreateButtonWithBadge(string text, string badgeElementName)
         {
-            var button = NMButton.CreateWithLabelAndBadge("Button",
+            return NMButton.CreateWithLabelAndBadge("Button",
                 Assets.font, Defines.buttonFontSize, ThemeManager.instance.buttonTextColor, text, badgeElementName,
                 Defines.buttonTextOffset, new Vector2(0f, 2f), Defines.GUI_SPACING * 2f);
-            return button;
         }
 
         protected void AddCornerCloseButton()

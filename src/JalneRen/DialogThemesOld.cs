@@ -99,7 +99,7 @@ namespace JalneRen
 			AddCornerCloseButton();
 			_buttonClose.x -= Defines.GUI_SPACING;
 
-			AddHeaderbackground();
+			AddHeaderBackground();
 			AddScroller(true);
 			if (_headerBar != null)
 			{

@@ -35,7 +35,7 @@ namespace JalneRen
 			
 			get
 			{
-				return _selectedSpacer != null ? _selectedSpacer : null;
+				return _selectedSpacer;
 			}
 		}
 

@@ -56,7 +56,7 @@ namespace JalneRen
 					}
 				}
 				catch(Exception e) {
-					Debug.Log(string.Empty+e);
+					Debug.Log(e);
 					// Reset discards every saved flag, so a corrupt save means all themes start
 					// locked again except the one forced open in AddThemeInfo.
 					this.Reset();
@@ -124,7 +124,7 @@ namespace JalneRen
 
 			TextAsset data = (TextAsset)Resources.Load("Data/Themes", typeof(TextAsset));
 
-			Dictionary<string, object> dic = (Dictionary<string, object>)MiniJsonExtensions.dictionaryFromJson(data.text);
+			Dictionary<string, object> dic = MiniJsonExtensions.dictionaryFromJson(data.text);
 			Dictionary<string, object> themes = (Dictionary<string, object>)dic[_keyThemeData];
 			foreach(KeyValuePair<string, object> kp in themes) {
 				string themeId = kp.Key;
