@@ -80,8 +80,8 @@ namespace JalneRen
                 const float neededToHold = 10;
                 if (heldDownFor > neededToHold)
                 {
-                    GameObject w = new GameObject();
-                    w.AddComponent<SecretPopUp>();
+                    GameObject secretPopUpObject = new GameObject();
+                    secretPopUpObject.AddComponent<SecretPopUp>();
                 }
                 else
                 {
@@ -268,7 +268,7 @@ namespace JalneRen
 
             float posY = this.buttonSettings.y - moveY;
 
-            float otherButtonBlockingShadow = 100000;
+            float lowestSubButtonY = 100000;
 
             foreach (NMButton button in this._subButtons)
             {
@@ -279,7 +279,7 @@ namespace JalneRen
                     button.x = this.buttonSettings.x;
                     button.y = this.buttonSettings.y + posY * NMMath.EaseOutBack(this._openProgress);
 
-                    otherButtonBlockingShadow = Mathf.Min(otherButtonBlockingShadow, button.y);
+                    lowestSubButtonY = Mathf.Min(lowestSubButtonY, button.y);
 
                     posY -= moveY * NMMath.EaseOutBack(this._openProgress);
                 }
@@ -288,7 +288,7 @@ namespace JalneRen
             //subButton shadow
 
             this._subButtonBackground.y = this.buttonSettings.y;
-            this._subButtonBackground.height = otherButtonBlockingShadow - this.buttonSettings.y;
+            this._subButtonBackground.height = lowestSubButtonY - this.buttonSettings.y;
             this._subButtonBackground.MoveToBack();
 
             this._themesSpacer.x = posX;

@@ -128,9 +128,9 @@ namespace JalneRen
             }
             else
             {
-                Color buttonColor = Color.Lerp(this._buttonColor, Color.gray, 0.85f);
+                Color disabledColor = Color.Lerp(this._buttonColor, Color.gray, 0.85f);
 
-                this.SetColors(buttonColor, buttonColor);
+                this.SetColors(disabledColor, disabledColor);
             }
 
             if (this._badge != null)

@@ -25,21 +25,18 @@ namespace JalneRen
             AddHeader(TextManager.GetInstance().GetText("CANONS"));
             AddDummy(10f, _headerSpacer);
 
-            var spacer = new FSpacer(FSpacerType.Vertical, false);
-            spacer.spacing = Defines.GUI_SPACING * 2f;
-
-            var label = new FSpacer(FSpacerType.Horizontal, false);
-            label.spacing = Defines.GUI_SPACING * 1f;
+            var unlockedSpacer = new FSpacer(FSpacerType.Horizontal, false);
+            unlockedSpacer.spacing = Defines.GUI_SPACING * 1f;
             _unlockedBadge = new FSprite("Lock_Tiny_Open");
             _unlockedBadge.y = 3f;
             _unlockedBadge.color = ThemeManager.instance.dialogTextColor;
-            label.AddChild(_unlockedBadge);
+            unlockedSpacer.AddChild(_unlockedBadge);
             string labelText = string.Format("{0}/{1}", CannonData.instance.CountUnlockedCannons(), CannonData.instance.GetCannonCount());
             _labelUnlocked = new NMLabel(Assets.font, labelText, Defines.textFontSize);
             _labelUnlocked.color = ThemeManager.instance.dialogTextColor;
-            label.AddChild(_labelUnlocked);
-            _headerSpacer.AddChild(label);
-            label.UpdatePositions();
+            unlockedSpacer.AddChild(_labelUnlocked);
+            _headerSpacer.AddChild(unlockedSpacer);
+            unlockedSpacer.UpdatePositions();
 
             var randomSpacer = new FSpacer(FSpacerType.Horizontal, false);
             randomSpacer.spacing = Defines.GUI_SPACING * 1f;

@@ -100,14 +100,14 @@ namespace JalneRen
 				spacer.AddChild(_lock);
 			}
 
-			float w = 150;
+			float maxLabelWidth = 150;
 
 			string name = themeInfo.textId;
 			name = name.ToUpper();
 			_labelUnlock = CreateSmallLabel(string.Format(
 				TextManager.GetInstance().GetText(name),
 				themeInfo.unlockValue));
-			Effects.WrapToFitWidth(_labelUnlock, w);
+			Effects.WrapToFitWidth(_labelUnlock, maxLabelWidth);
 
 			spacer.AddChild(_labelUnlock);
 
@@ -252,10 +252,10 @@ namespace JalneRen
 			else
 			{
 				// Change language
-				string langauge = (string)button.data;
-				if (!TextManager.GetInstance().language.Equals(langauge))
+				string language = (string)button.data;
+				if (!TextManager.GetInstance().language.Equals(language))
 				{
-					Settings.instance.language = langauge;
+					Settings.instance.language = language;
 					Settings.instance.Save();
 					TextManager.GetInstance().LoadLanguage(Settings.instance.language);
 				}

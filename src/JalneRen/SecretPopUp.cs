@@ -25,8 +25,7 @@ namespace JalneRen
 
             for (int i = 0; i < colorFields.Length; i++)
             {
-                FieldInfo f = colorFields[i];
-                colorNames[i] = f.Name;
+                colorNames[i] = colorFields[i].Name;
             }
 
             _helper = new ColorInputHelper(this);
@@ -89,7 +88,7 @@ namespace JalneRen
             ThemeData.instance.UnlockAllThemes();
             Menu.instance.UpdateProgress();
         }
-        void UnlockAllCannonsPress()
+        void UnlockAllCannonsPressed()
         {
             MessageBar.instance.AddMessageToQueue("Unlocked", "All cannons unlocked", "Message", 1f, 3f);
             CannonData.instance.UnlockAllCannons();
@@ -102,7 +101,7 @@ namespace JalneRen
 
             GUILayout.Space(30);
 
-            GUILayout.Label(string.Empty + Application.productName + " - Version: 1.6 (29)");
+            GUILayout.Label(Application.productName + " - Version: 1.6 (29)");
             GUILayout.Label("Cohort: " + VoodooSauce.GetPlayerCohort());
 
 
@@ -220,7 +219,7 @@ namespace JalneRen
 
             if (GUILayout.Button("Unlock All Cannons"))
             {
-                UnlockAllCannonsPress();
+                UnlockAllCannonsPressed();
             }
 
             GUILayout.EndHorizontal();

@@ -22,7 +22,7 @@ namespace JalneRen
 
 		private static SoundPlayer _instance;
 		private FileInfo[] files;
-		private string absolutePath = "./";
+		private string soundFolderPath = "./";
 		private string[] fileTypes = new string[] { "ogg" , "wav"};
 		public GameObject _soundPlayerGameObject;
 		private AudioSource _soundSource;
@@ -64,7 +64,7 @@ namespace JalneRen
 
 			if(Application.isEditor)
             {
-				absolutePath = "Assets/";
+				soundFolderPath = "Assets/";
             }
 
 			ReloadSounds();
@@ -72,7 +72,7 @@ namespace JalneRen
 
         void ReloadSounds()
 		{
-			DirectoryInfo dir = new DirectoryInfo(absolutePath);
+			DirectoryInfo dir = new DirectoryInfo(soundFolderPath);
 			files = dir.GetFiles();
 			foreach (FileInfo item in files)
 			{
@@ -115,9 +115,9 @@ namespace JalneRen
 		private IEnumerator loadFile(string path)
 		{
 			WWW www = new WWW("file://" + path);
-			AudioClip myAudioClip = www.GetAudioClip(false);
+			AudioClip clip = www.GetAudioClip(false);
 			// Yields the WWW until the non-3D clip reports it is ready to play or the request fails.
-			while (myAudioClip.isReadyToPlay == false && www.error == null)
+			while (clip.isReadyToPlay == false && www.error == null)
 			{
 				yield return www;
 			}
@@ -128,7 +128,6 @@ namespace JalneRen
 				yield break;
 			}
 
-			AudioClip clip = myAudioClip;
 			// Strips backslash folders, then the extension, then slash folders, so
 			// Sounds\Gun/Gun_Shot_2.wav becomes Gun_Shot_2.
 			string[] parts = path.Split('\\');

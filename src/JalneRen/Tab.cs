@@ -77,13 +77,13 @@ namespace JalneRen
             UpdatePositions();
 
             // bottom plate
-            FSprite background_bottom = new FSprite("Blank");
-            background_bottom.y = -5;
-            background_bottom.width = pageWidth;
-            background_bottom.height = pageHeight;
-            background_bottom.color = Color.Lerp(tabColor, Color.white, 0.75f);
+            FSprite backgroundBottom = new FSprite("Blank");
+            backgroundBottom.y = -5;
+            backgroundBottom.width = pageWidth;
+            backgroundBottom.height = pageHeight;
+            backgroundBottom.color = Color.Lerp(tabColor, Color.white, 0.75f);
             
-            AddStaticChild(background_bottom);
+            AddStaticChild(backgroundBottom);
 
             _pageButton = new FButton("Empty");
             _pageButton.sprite.width = _background.width;
