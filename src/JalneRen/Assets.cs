@@ -95,11 +95,11 @@ namespace JalneRen
 				OfflineManager.instance.Reset();
 			}
 
-			PlayerPrefs.SetInt(_key_last_version_played, 29);
+			PlayerPrefs.SetInt(_key_last_version_played, Version.buildNr);
 
 			if (!PlayerPrefs.HasKey(_key_first_version_played))
 			{
-				PlayerPrefs.SetInt(_key_first_version_played, 29);
+				PlayerPrefs.SetInt(_key_first_version_played, Version.buildNr);
 			}
 
 			PlayerPrefs.Save();

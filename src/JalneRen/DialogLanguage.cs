@@ -76,7 +76,7 @@ namespace JalneRen
 
             for(int i = 0;i < TextManager.languages.Length;i++)
             {
-                var button = NMButton.CreateWithLabel("Button", Assets.font, 170, ThemeManager.instance.buttonTextColor, TextManager.languageNames[i], Defines.buttonTextOffset, true, 4f);
+                var button = NMButton.CreateWithLabel("Button", Assets.font, Defines.buttonFontSize, ThemeManager.instance.buttonTextColor, TextManager.languageNames[i], Defines.buttonTextOffset, true, 4f);
                 button.data = TextManager.languages[i];
 
                 _maxWidth = Mathf.Max(_maxWidth, button.sprite.width);

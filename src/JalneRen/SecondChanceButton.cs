@@ -22,11 +22,11 @@ namespace JalneRen
         public SecondChanceButton() : base("Button_Round")
         {
 
-            FSpacer _rootSpacer = new FSpacer(FSpacerType.Vertical);
+            FSpacer rootSpacer = new FSpacer(FSpacerType.Vertical);
             _progressRing = new FRadialWipeSprite("Button_Second_Chance_Progress", false, 0f, 1f);
             _progressRing.color = Color.white;
             _progressRing.alpha = 0.5f;
-            _rootSpacer.AddChild(_progressRing);
+            rootSpacer.AddChild(_progressRing);
 
             _spacer = new FSpacer(FSpacerType.Vertical);
             _spacer.spacing = Defines.GUI_SPACING * 2;
@@ -43,11 +43,11 @@ namespace JalneRen
 
             _spacer.UpdatePositions();
 
-            _rootSpacer.AddStaticChild(_spacer);
+            rootSpacer.AddStaticChild(_spacer);
 
-            AddChild(_rootSpacer);
+            AddChild(rootSpacer);
 
-            content = _rootSpacer;
+            content = rootSpacer;
         }
 
         public override void HandleAddedToStage()
@@ -98,7 +98,7 @@ namespace JalneRen
 
                 if ((int)_rotationProgress % 10 > 5)
                 {
-                    _labelExtraLife.rotation = Mathf.Sin(_rotationProgress * 3.1415926536f * 1f) * 5.0f;
+                    _labelExtraLife.rotation = Mathf.Sin(_rotationProgress * Mathf.PI * 1f) * 5.0f;
                 }
                 else
                 {
