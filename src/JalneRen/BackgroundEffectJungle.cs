@@ -25,11 +25,11 @@ namespace JalneRen
 
 			// Left and right leafs
 			int leafGroups = 4;
-			float speficHeight = Core.gameHeight * 0.4f / leafGroups;
+			float groupHeight = Core.gameHeight * 0.4f / leafGroups;
 			for (int i = 0; i < leafGroups; i++)
 			{
-				AddLeaf(-Core.gameHalfWidth + NMRandom.Range(0, 20), i * speficHeight + NMRandom.Range(-speficHeight * 0.3f, speficHeight * 0.3f), leafColor1, 90 + NMRandom.Range(-20, 20), "Leaf");
-				AddLeaf(Core.gameHalfWidth + NMRandom.Range(-20, 0), i * speficHeight + NMRandom.Range(-speficHeight * 0.3f, speficHeight * 0.3f), leafColor1, -90 + NMRandom.Range(-20, 20), "Leaf");
+				AddLeaf(-Core.gameHalfWidth + NMRandom.Range(0, 20), i * groupHeight + NMRandom.Range(-groupHeight * 0.3f, groupHeight * 0.3f), leafColor1, 90 + NMRandom.Range(-20, 20), "Leaf");
+				AddLeaf(Core.gameHalfWidth + NMRandom.Range(-20, 0), i * groupHeight + NMRandom.Range(-groupHeight * 0.3f, groupHeight * 0.3f), leafColor1, -90 + NMRandom.Range(-20, 20), "Leaf");
 			}
 
 			// Upper corner leafs

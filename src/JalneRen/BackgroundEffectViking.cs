@@ -61,11 +61,11 @@ namespace JalneRen
 
 			if (_shark.idle && NMRandom.Int(200) < 1)
 			{
-				float i = NMRandom.Float(1.0f);
+				float depth = NMRandom.Float(1.0f);
 				_shark.x = NMRandom.Range(-Core.gameHalfWidth, Core.gameHalfWidth);
-				_shark.y = BallBlastGame.instance.backgroundSceneElementsBaseY + NMMath.Lerp(11.0f, 15.0f, i);
-				_shark.scale = BallBlastGame.instance.backgroundTopScale * NMMath.Lerp(1.0f, 0.5f, i);
-				_shark.Show(i);
+				_shark.y = BallBlastGame.instance.backgroundSceneElementsBaseY + NMMath.Lerp(11.0f, 15.0f, depth);
+				_shark.scale = BallBlastGame.instance.backgroundTopScale * NMMath.Lerp(1.0f, 0.5f, depth);
+				_shark.Show(depth);
 			}
 
 			_shark.Update();

@@ -49,11 +49,11 @@ namespace JalneRen
 
 			if (_shark.idle && NMRandom.Int(200) < 2)
 			{
-				float i = NMRandom.Float(1.0f);
+				float depth = NMRandom.Float(1.0f);
 				_shark.x = NMRandom.Range(-Core.gameHalfWidth, Core.gameHalfWidth);
-				_shark.y = BallBlastGame.instance.backgroundSceneElementsBaseY + NMMath.Lerp(8.0f, 23.0f, i);
-				_shark.scale = BallBlastGame.instance.backgroundTopScale * NMMath.Lerp(1.2f, 0.4f, i);
-				_shark.Show(i);
+				_shark.y = BallBlastGame.instance.backgroundSceneElementsBaseY + NMMath.Lerp(8.0f, 23.0f, depth);
+				_shark.scale = BallBlastGame.instance.backgroundTopScale * NMMath.Lerp(1.2f, 0.4f, depth);
+				_shark.Show(depth);
 			}
 
 			_shark.Update();

@@ -27,7 +27,7 @@ namespace JalneRen {
         
         void InitFutile() {
 
-            fastMobileBloom = new FShader ("glowShader", Shader.Find ("UI/Default"));
+            bloomShader = new FShader ("glowShader", Shader.Find ("UI/Default"));
 
             FutileParams futileParams  = new FutileParams(false, false, true, true);
             futileParams.shouldLerpToNearestResolutionLevel = true;
@@ -64,7 +64,7 @@ namespace JalneRen {
             _bloom.intensity = 0.4f;
             _bloom.blurSize  = 0.5f * Futile.displayScale;
             _bloom.blurIterations = 3;
-            _bloom.fastBloomShader = fastMobileBloom.shader;
+            _bloom.fastBloomShader = bloomShader.shader;
         }
 
         private void Awake() {
@@ -161,7 +161,7 @@ namespace JalneRen {
         }
 
         FastMobileBloom _bloom;
-        public static FShader fastMobileBloom;
+        public static FShader bloomShader;
         public void SetBloom (bool enabled) {
             _bloom.enabled = enabled;
         }

@@ -48,9 +48,9 @@ namespace JalneRen {
 			_borderTop.width = borderWidth - _borderTL.width - _borderTR.width;
 			AddChild(_borderTop);
 
-			float _diff = (_borderTL.height - _borderTop.height) * 0.5f;
-			_borderTL.y -= _diff;
-			_borderTR.y -= _diff;
+			float diff = (_borderTL.height - _borderTop.height) * 0.5f;
+			_borderTL.y -= diff;
+			_borderTR.y -= diff;
 
 			_borderBL = new FSprite("Border_BL");
 			_borderBL.anchorX = 0;
@@ -69,16 +69,16 @@ namespace JalneRen {
 			_borderBottom.width = _borderTop.width;
 			AddChild(_borderBottom);
 
-			_borderBL.y += _diff;
-			_borderBR.y += _diff;
+			_borderBL.y += diff;
+			_borderBR.y += diff;
 
 			_borderLeft = new FSprite("Border_V");
-			_borderLeft.x = -halfWidth + (_diff * 0.5f) + 1.0f;
-			_borderLeft.height = borderHeight - _borderTL.height - _borderBL.height + _diff * 2 + 2;
+			_borderLeft.x = -halfWidth + (diff * 0.5f) + 1.0f;
+			_borderLeft.height = borderHeight - _borderTL.height - _borderBL.height + diff * 2 + 2;
 			AddChild(_borderLeft);
 
 			_borderRight = new FSprite("Border_V");
-			_borderRight.x = halfWidth - (_diff * 0.5f) - 1.0f;
+			_borderRight.x = halfWidth - (diff * 0.5f) - 1.0f;
 			_borderRight.height = _borderLeft.height;
 			AddChild(_borderRight);
 		}
@@ -131,9 +131,9 @@ namespace JalneRen {
 			_borderTop.y = halfHeight;
 			_borderTop.width = newWidth - _borderTL.width - _borderTR.width;
 			
-			float _diff = (_borderTL.height - _borderTop.height) * 0.5f;
-			_borderTL.y -= _diff;
-			_borderTR.y -= _diff;
+			float diff = (_borderTL.height - _borderTop.height) * 0.5f;
+			_borderTL.y -= diff;
+			_borderTR.y -= diff;
 			
 			_borderBL.anchorX = 0;
 			_borderBL.x = -halfWidth;
@@ -146,13 +146,13 @@ namespace JalneRen {
 			_borderBottom.y = -halfHeight;
 			_borderBottom.width = _borderTop.width;
 			
-			_borderBL.y += _diff;
-			_borderBR.y += _diff;
+			_borderBL.y += diff;
+			_borderBR.y += diff;
 			
-			_borderLeft.x = -halfWidth + (_diff * 0.5f) + 1.0f;
-			_borderLeft.height = newHeight - _borderTL.height - _borderBL.height + _diff * 2 + 2;
+			_borderLeft.x = -halfWidth + (diff * 0.5f) + 1.0f;
+			_borderLeft.height = newHeight - _borderTL.height - _borderBL.height + diff * 2 + 2;
 
-			_borderRight.x = halfWidth - (_diff * 0.5f) - 1.0f;
+			_borderRight.x = halfWidth - (diff * 0.5f) - 1.0f;
 			_borderRight.height = _borderLeft.height;
 		}
 
@@ -191,7 +191,7 @@ namespace JalneRen {
 			}
 
 			// Warning animation
-			float _prevWarningVisibleProgress = _warningVisibleProgress;
+			float prevWarningVisibleProgress = _warningVisibleProgress;
 
 			// Fade in/out into/from warning state
 			if (_warningVisibleProgress != _warningVisibleProgressDest) {
@@ -199,7 +199,7 @@ namespace JalneRen {
 			}
 
 			// Back to normal state
-			if (_prevWarningVisibleProgress > 0 && _warningVisibleProgress <= 0) {
+			if (prevWarningVisibleProgress > 0 && _warningVisibleProgress <= 0) {
 				SetColor(ThemeManager.instance.textColor);
 			}
 
@@ -207,11 +207,11 @@ namespace JalneRen {
 			if (_warningVisibleProgress > 0) {
 				_warningProgress += Core.time * 2;
 
-				Color _c = Color.white;
+				Color warningColor = Color.white;
 
-				_c = Color.Lerp(ThemeManager.instance.textColor, Color.red, Mathf.Sin(_warningProgress * Mathf.PI * 2) * 0.5f); 
+				warningColor = Color.Lerp(ThemeManager.instance.textColor, Color.red, Mathf.Sin(_warningProgress * Mathf.PI * 2) * 0.5f); 
 
-				SetColor(Color.Lerp(ThemeManager.instance.textColor, _c, _warningVisibleProgress));
+				SetColor(Color.Lerp(ThemeManager.instance.textColor, warningColor, _warningVisibleProgress));
 			}
 		}
 	}

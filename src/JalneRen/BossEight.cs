@@ -58,14 +58,14 @@ namespace JalneRen {
 		}
 
 		protected override void UpdateAppearing () {
-			float _dt = Core.time * 0.6f;
-			_moveProgress += _dt * 2.5f;
+			float dt = Core.time * 0.6f;
+			_moveProgress += dt * 2.5f;
 
 			_appearProgress += Core.time * 0.35f;
-			float _yWarp = NMMath.Lerp_clamp_ease(Core.gameHeight, 0, _appearProgress, EaseMethods.easeMethodOutBack);
+			float yWarp = NMMath.Lerp_clamp_ease(Core.gameHeight, 0, _appearProgress, EaseMethods.easeMethodOutBack);
 
 			_xPos = _baseX + Mathf.Sin(_moveProgress) * (Core.gameHalfWidth - (_ball.width * 0.5f));
-			_yPos = _baseY + (Mathf.Cos(_moveProgress * 2) * _ball.height * 0.3f) + _yWarp;
+			_yPos = _baseY + (Mathf.Cos(_moveProgress * 2) * _ball.height * 0.3f) + yWarp;
 
 			if (_appearProgress >= 1) {
 				_appearProgress = 0;
@@ -74,8 +74,8 @@ namespace JalneRen {
 		}
 
 		protected override void UpdateNormal () {
-			float _dt = Core.time * 0.6f;
-			_moveProgress += _dt * 2.5f;
+			float dt = Core.time * 0.6f;
+			_moveProgress += dt * 2.5f;
 
 			_xPos = _baseX + Mathf.Sin(_moveProgress) * (Core.gameHalfWidth - (_ball.width * 0.5f));
 			_yPos = _baseY + (Mathf.Cos(_moveProgress * 2) * _ball.height * 0.3f);

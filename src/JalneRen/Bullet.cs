@@ -50,10 +50,10 @@ namespace JalneRen {
 	      y = yPos;
 
 	      if (angle != 0) {
-	         float _angleInRadians = NMMath.DegreesToRadians(angle);
+	         float angleInRadians = NMMath.DegreesToRadians(angle);
 
-	         _speedX = Mathf.Sin(_angleInRadians) * Core.bulletSpeed;
-	         _speedY = Mathf.Cos(_angleInRadians) * Core.bulletSpeed;
+	         _speedX = Mathf.Sin(angleInRadians) * Core.bulletSpeed;
+	         _speedY = Mathf.Cos(angleInRadians) * Core.bulletSpeed;
 
 					 rotation = angle;
 	      } else {
@@ -72,7 +72,7 @@ namespace JalneRen {
 				if (Core.useSpecialBullets) {
 					_bullet.SetElementByName("Cannons/Space/Bullet");
 					_bullet.scaleX = 0.5f;
-					_bullet.scaleY = NMMath.Lerp(0.25f, 2, Mathf.Clamp01((float)power / 5.0f)) * 0.5f;
+					_bullet.scaleY = NMMath.Lerp(0.25f, 2, Mathf.Clamp01(power / 5.0f)) * 0.5f;
 
 					_bullet.color = Color.white;
 					_band.isVisible = false;

@@ -73,8 +73,8 @@ namespace JalneRen
 
                 Go.to(ray, 0.3f, new TweenConfig().floatProp("alpha", 0.5f));
 
-                float rayDelta = ray.rotation = NMRandom.Float(360);
-                Go.to(ray, 2, new TweenConfig().floatProp("rotation", rayDelta + (i == 0 ? 90 : -90)));
+                float startRotation = ray.rotation = NMRandom.Float(360);
+                Go.to(ray, 2, new TweenConfig().floatProp("rotation", startRotation + (i == 0 ? 90 : -90)));
 
                 Go.to(ray, 0.3f, new TweenConfig().setDelay(1.5f).floatProp("alpha", 0).removeWhenComplete());
             }
@@ -85,14 +85,14 @@ namespace JalneRen
                 star.x = 0;
                 star.y = 0;
 
-                float dir = NMRandom.Float(Mathf.PI * 2.0f);
+                float angle = NMRandom.Float(Mathf.PI * 2.0f);
                 if (i < 15)
                 {
-                    dir = NMRandom.Float(Mathf.PI);
+                    angle = NMRandom.Float(Mathf.PI);
                 }
                 float dist = NMRandom.Range(100, 400);
 
-                star.Move(Mathf.Cos(dir) * dist, Mathf.Sin(dir) * dist * 1.25f, NMRandom.Range(-100, 100), NMRandom.Range(0.0f, 0.1f));
+                star.Move(Mathf.Cos(angle) * dist, Mathf.Sin(angle) * dist * 1.25f, NMRandom.Range(-100, 100), NMRandom.Range(0.0f, 0.1f));
                 this.AddChild(star);
                 star.MoveBehindOtherNode(this);
             }

@@ -84,13 +84,13 @@ namespace JalneRen
 
 		public void Update()
 		{
-			float hack = Core.time * 0.75f;
-			x += _velocityX * hack;
-			y += _velocityY * hack;
+			float dt = Core.time * 0.75f;
+			x += _velocityX * dt;
+			y += _velocityY * dt;
 			
 			if (!_landed)
 			{
-				_velocityY += Core.gravity * hack;
+				_velocityY += Core.gravity * dt;
 			}
 
 			if (y - height * 0.5f < _baseY)

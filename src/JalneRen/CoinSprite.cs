@@ -204,8 +204,8 @@ namespace JalneRen
 					_sparkle.isVisible = true;
 					_sparkle.alpha = 0f;
 					_sparkle.y = NMRandom.Range((-_coinBase.width) * 0.35f, (_coinBase.width) * 0.4f);
-					float lerp = (_sparkle.y + _coinBase.height * 0.5f) / _coinBase.height;
-					float range = NMMath.Lerp(0f, 0.4f, lerp);
+					float heightFraction = (_sparkle.y + _coinBase.height * 0.5f) / _coinBase.height;
+					float range = NMMath.Lerp(0f, 0.4f, heightFraction);
 					_sparkle.x = NMRandom.Range((-_coinBase.width) * range, (_coinBase.width) * range);
 				}
 			}

@@ -27,8 +27,7 @@ namespace JalneRen{
 			int hour = int.Parse(value["hh"].ToString());
 			int minute = int.Parse(value["mm"].ToString());
 			int second = int.Parse(value["ss"].ToString());
-			DateTime date = new DateTime(year, month, day, hour, minute, second);
-			return date;
+			return new DateTime(year, month, day, hour, minute, second);
 		}
 	}
 }

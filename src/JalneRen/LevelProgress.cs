@@ -5,7 +5,7 @@ namespace JalneRen
 	public class LevelProgress : FSpacer
 	{
 		private FSprite _progressBack;
-		private FWipeSprite _progress;
+		private FWipeSprite _progressFill;
 
 		private FSliceSprite _levelStart;
 		private FSliceSprite _levelEnd;
@@ -38,8 +38,8 @@ namespace JalneRen
 			_progressBack = new FSprite("Blank");
 			AddStaticChild(_progressBack);
 
-			_progress = new FWipeSprite("Blank");
-			AddStaticChild(_progress);
+			_progressFill = new FWipeSprite("Blank");
+			AddStaticChild(_progressFill);
 
 			_levelStart = new FSliceSprite("ScoreMarker", 20, 20, 10, 10, 10, 10);
 			AddStaticChild(_levelStart);
@@ -87,7 +87,7 @@ namespace JalneRen
 			_progressBack.color = ThemeManager.instance.dialogColor;
 			_progressBack.alpha = 0.5f;
 			
-			_progress.color = Color.Lerp(ThemeManager.instance.buttonColor, Color.white, 0.25f);
+			_progressFill.color = Color.Lerp(ThemeManager.instance.buttonColor, Color.white, 0.25f);
 
 			_levelStart.color = ThemeManager.instance.buttonColor;
 			_levelEnd.color = ThemeManager.instance.buttonColor;
@@ -107,12 +107,12 @@ namespace JalneRen
 			_labelStart.text = levelStart.ToString();
 			_labelEnd.text = (levelStart + 1).ToString();
 
-			float mostText = Mathf.Max(_labelStart.textRect.width, _labelEnd.textRect.width);
+			float widestLabelWidth = Mathf.Max(_labelStart.textRect.width, _labelEnd.textRect.width);
 
 			_levelStart.height = _labelStart.textRect.height * _labelStart.scale;
 			_levelEnd.height = _levelStart.height;
 
-			_levelStart.width = Mathf.Max(mostText + Defines.GUI_SPACING, _levelStart.height);
+			_levelStart.width = Mathf.Max(widestLabelWidth + Defines.GUI_SPACING, _levelStart.height);
 			_levelEnd.width = _levelStart.width;
 
 			_levelStart.x = -width * 0.5f - _levelStart.width * 0.5f;
@@ -126,8 +126,8 @@ namespace JalneRen
 			_progressBack.width = width;
 			_progressBack.height = _labelStart.textRect.height * _labelStart.scale * 0.5f;
 
-			_progress.width = width;
-			_progress.height = _progressBack.height;
+			_progressFill.width = width;
+			_progressFill.height = _progressBack.height;
 
 			if (Core.bossesEnabled)
 			{
@@ -173,11 +173,11 @@ namespace JalneRen
 			
 			UpdateProgress();
 
-			if (_wipeAmountDest > _progress.wipeLeftAmount) {
-				_progress.wipeLeftAmount = NMMath.Merge(_progress.wipeLeftAmount, _wipeAmountDest, 0.25f * Core.time);
+			if (_wipeAmountDest > _progressFill.wipeLeftAmount) {
+				_progressFill.wipeLeftAmount = NMMath.Merge(_progressFill.wipeLeftAmount, _wipeAmountDest, 0.25f * Core.time);
 			}
-			else if (_wipeAmountDest < _progress.wipeLeftAmount) {
-				_progress.wipeLeftAmount = _wipeAmountDest;
+			else if (_wipeAmountDest < _progressFill.wipeLeftAmount) {
+				_progressFill.wipeLeftAmount = _wipeAmountDest;
 			}
 		}
 	}

@@ -80,9 +80,9 @@ namespace JalneRen
 
             if (NMRandom.Int(100) < 50)
             {
-                float xx = _endX;
+                float oldEndX = _endX;
                 _endX = _startX;
-                _startX = xx;
+                _startX = oldEndX;
             }
 
             _baseY = NMRandom.Range(-Core.gameHeight * 0.1f, Core.gameHeight * 0.25f);

@@ -14,7 +14,7 @@ namespace JalneRen
 		
 		private FContainer _container;
 		
-		private float _attractProgress;
+		private float _pulseProgress;
 
 		private float _shieldTime;
 
@@ -43,7 +43,7 @@ namespace JalneRen
 
 		public void Reset()
 		{
-			// _attractProgress is not reset here, so the pulse cycle carries on from where it was.
+			// _pulseProgress is not reset here, so the pulse cycle carries on from where it was.
 			_activeTime = 0;
 			_active = true;
 		}
@@ -83,9 +83,9 @@ namespace JalneRen
 				_active = false;
 			}
 			
-			_attractProgress += Core.time * 0.4f;
+			_pulseProgress += Core.time * 0.4f;
 
-			if (_attractProgress > 1) _attractProgress -= 1;
+			if (_pulseProgress > 1) _pulseProgress -= 1;
 
 			float alpha = 1;
 			float timeLeft = _shieldTime - _activeTime;
@@ -109,7 +109,7 @@ namespace JalneRen
 			{
 				// The 0.25 steps wrap with period four. Sprites 0 and 4, and 1 and 5, therefore
 				// share scale and alpha and differ only in their noise-based rotation.
-				float progress = _attractProgress + i * 0.25f;
+				float progress = _pulseProgress + i * 0.25f;
 				while (progress > 1) progress -= 1;
 
 				float scale = NMMath.Lerp(0.1f, 0.4f, NMMath.EaseInSine(progress));
